@@ -1,0 +1,17 @@
+/// <summary>
+/// 单例基类，第一次访问Instance时创建
+/// </summary>
+public class TSingleton<T> where T : new()
+{
+    private static T _instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (_instance == null)
+                _instance = new T();
+            return _instance;
+        }
+    }
+}

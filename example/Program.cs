@@ -1,0 +1,35 @@
+// The start: does the host's (Unity's) part and no more. It points the engine stand-in's
+// persistent data path at data/ (or the folder given as the first argument), creates the
+// GameObject "GameApp" with the GameApp component, and runs frames, printing what the game logs.
+using System;
+using UnityEngine;
+
+class HostScript : Script
+{
+    public override void Init(Action onCompleted)
+    {
+        Console.WriteLine("Root called back: the manifest is in, the script layer starts");
+        base.Init(onCompleted);
+    }
+}
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        string dataPath = args.Length > 0 ? args[0] : "data";
+        if (!System.IO.Directory.Exists(dataPath))
+            dataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "../../../../data");
+        Application.persistentDataPath = System.IO.Path.GetFullPath(dataPath);
+        Console.WriteLine("GameApp starting, data at " + Application.persistentDataPath);
+
+        GameObject app = new GameObject("GameApp");
+        app.AddComponent<GameApp>();
+        GameApp.Instance.SetScript(new HostScript());
+
+        for (int i = 0; i < 90; i++)
+            Engine.Frame();
+        Console.WriteLine("Ran " + Time.frameCount + " frames");
+        return 0;
+    }
+}
