@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Fantasy;
 
 /// <summary>
 /// Lazily created singleton that streams track scenes along the configured row list, chains their

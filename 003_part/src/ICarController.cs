@@ -1,5 +1,4 @@
 using System;
-using Area;
 
 /// <summary>
 /// Every car controller is initialised with its car once, then driven by Update.

@@ -1,4 +1,3 @@
-using Area;
 using System;
 
 /// <summary>

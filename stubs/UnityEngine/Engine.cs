@@ -84,6 +84,17 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { _objects.Add(go); }
 
+        /// <summary>Enabled box colliders of active scene objects (for Physics).</summary>
+        internal static List<BoxCollider> Colliders()
+        {
+            List<BoxCollider> list = new List<BoxCollider>();
+            foreach (GameObject go in _objects)
+                if (!go.destroyed && go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is BoxCollider && ((BoxCollider)c).enabled) list.Add((BoxCollider)c);
+            return list;
+        }
+
         /// <summary>Puts an object tree built outside the scene into it, then wakes it.</summary>
         internal static void Adopt(GameObject root)
         {

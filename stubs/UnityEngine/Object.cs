@@ -144,6 +144,16 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value = null) { Engine.Send(this, methodName, value); }
 
+        /// <summary>A new scene object with a box collider and a blank mesh.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<BoxCollider>();
+            return go;
+        }
+
         /// <summary>By name anywhere in the scene, or by path from a root ("A/B/C"); active objects only.</summary>
         public static GameObject Find(string name) { return Engine.Find(name); }
 
@@ -209,6 +219,8 @@ namespace UnityEngine
     }
 
     public enum Space { World = 0, Self = 1 }
+
+    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 
     public class Transform : Component, IEnumerable
     {
@@ -317,6 +329,7 @@ namespace UnityEngine
             if (relativeTo == Space.Self) _localRotation = _localRotation * q;
             else rotation = q * rotation;
         }
+        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {

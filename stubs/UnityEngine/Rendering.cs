@@ -1,14 +1,173 @@
 // Stand-in for UnityEngine's rendering types (not Unity's code): nothing is drawn; renderers,
-// materials and canvases hold state only, so code can read back what it set.
+// materials, meshes, cameras, lights, canvases and RenderSettings hold state only, so code can
+// read back what it set. Gizmos draw nothing. Missing art (a mesh or texture) holds only its name.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Texture : Object { }
+    public class Texture2D : Texture { }
+    public class Cubemap : Texture { }
+    public class Sprite : Object { }
+
+    public class Material : Object
+    {
+        Dictionary<string, Color> _colors = new Dictionary<string, Color>();
+        Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
+        public Shader shader;
+
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source)
+        {
+            name = source.name;
+            shader = source.shader;
+            _colors = new Dictionary<string, Color>(source._colors);
+            _textures = new Dictionary<string, Texture>(source._textures);
+        }
+        Material() { }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public void SetColor(string name, Color value) { _colors[name] = value; }
+        public Color GetColor(string name) { Color c; return _colors.TryGetValue(name, out c) ? c : Color.white; }
+        public void SetTexture(string name, Texture value) { _textures[name] = value; }
+        public Texture GetTexture(string name) { Texture t; return _textures.TryGetValue(name, out t) ? t : null; }
+        protected override Object CloneObject() { return new Material(this); }
+    }
+
+    public class Mesh : Object
+    {
+        public Bounds bounds;
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+    }
+
     public class Renderer : Component
     {
         public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
+        public int lightmapIndex = -1;
+        public Vector4 lightmapScaleOffset = new Vector4(1, 1, 0, 0);
+        public Material[] sharedMaterials = new Material[0];
+
+        /// <summary>A copy of the array, as in Unity; assign the array to change it.</summary>
+        public Material[] materials
+        {
+            get { return (Material[])sharedMaterials.Clone(); }
+            set { sharedMaterials = (Material[])value.Clone(); }
+        }
+        public Material material
+        {
+            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
+            set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; }
+        }
+        public Material sharedMaterial { get { return material; } set { material = value; } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
+    public class MeshRenderer : Renderer
+    {
+        public override Bounds bounds
+        {
+            get
+            {
+                MeshFilter mf = GetComponent<MeshFilter>();
+                Bounds b = mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : new Bounds();
+                return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, transform.lossyScale));
+            }
+        }
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh;
+    }
+
+    public class TrailRenderer : Renderer
+    {
+        public float time = 5f;
+        public bool emitting = true;
+        public void Clear() { }
+    }
+
+    public class ParticleSystemRenderer : Renderer { }
+
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f;
+        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public int cullingMask = -1;
+        public int depth;
+        public static Camera main { get { return Engine.Find("Main Camera") == null ? null : Engine.Find("Main Camera").GetComponent<Camera>(); } }
+    }
+
+    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+
+    public class Light : Behaviour
+    {
+        public LightType type = LightType.Point;
+        public Color color = Color.white;
+        public float intensity = 1f;
+        public float range = 10f;
+    }
+
+    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+
+    public static class RenderSettings
+    {
+        public static Color ambientEquatorColor, ambientGroundColor, ambientLight, ambientSkyColor, fogColor;
+        public static float ambientIntensity = 1f, flareFadeSpeed = 3f, flareStrength = 1f, fogDensity = 0.01f;
+        public static float fogEndDistance = 300f, fogStartDistance, haloStrength = 0.5f, reflectionIntensity = 1f;
+        public static Rendering.AmbientMode ambientMode;
+        public static Rendering.SphericalHarmonicsL2 ambientProbe;
+        public static Cubemap customReflection;
+        public static Rendering.DefaultReflectionMode defaultReflectionMode;
+        public static int defaultReflectionResolution = 128, reflectionBounces = 1;
+        public static bool fog;
+        public static FogMode fogMode = FogMode.ExponentialSquared;
+        public static Material skybox;
+    }
+
+    public static class Gizmos
+    {
+        public static Color color;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+    public enum DefaultReflectionMode { Skybox = 0, Custom = 1 }
+
+    public struct SphericalHarmonicsL2
+    {
+        public float this[int rgb, int coefficient]
+        {
+            get { return _c == null ? 0 : _c[rgb * 9 + coefficient]; }
+            set { if (_c == null) _c = new float[27]; _c[rgb * 9 + coefficient] = value; }
+        }
+        float[] _c;
+    }
+}
+
+namespace UnityEngine
+{
     public class Canvas : Behaviour
     {
         public bool overrideSorting;
