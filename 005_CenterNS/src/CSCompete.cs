@@ -31,7 +31,7 @@ public class CSCompete
         MatchCar = matchCar;
         // Speed contests subscribe to no raycast events, and Clearup unsubscribes under the same
         // test so both stay paired.
-        if (CType != CSCompeteManager.CSCompeteType.Speed)
+        if (CType != CSCompeteManager.CSCompeteType.AI1)
         {
             PlayerCar.EventListener.RaycastHitHander += OnPlayerRaycastHit;
             if (MatchCar != null)
@@ -68,7 +68,7 @@ public class CSCompete
     /// </summary>
     protected void Clearup()
     {
-        if (CType != CSCompeteManager.CSCompeteType.Speed)
+        if (CType != CSCompeteManager.CSCompeteType.AI1)
         {
             PlayerCar.EventListener.RaycastHitHander -= OnPlayerRaycastHit;
             MatchCar.EventListener.RaycastHitHander -= OnMatchRaycastHit;

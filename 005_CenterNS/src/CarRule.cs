@@ -99,7 +99,7 @@ public class CarRule
                 _car.EventListener.OnComboChanged(0, 0);
             }
         }
-        else if (_car.CurCtrllerType >= GameCarCtrlType.AI)
+        else if (_car.CurCtrllerType >= GameCar.ControllerType.User)
         {
             // Only controller types at or above AI reach the marker checks, and OnArriveMarkPoint
             // then acts only for the player car.

@@ -50,7 +50,7 @@ public class CarStateManager
 
     public DriveState CurDriveState = DriveState.Normal;
     public bool IsReadyForPerfect = false;
-    public Car.TurnResult DriftResult = Car.TurnResult.INVALIDE;
+    public Car.TurnResult DriftResult = Car.TurnResult.MAX;
     public int Direction = 0;
     public float DriftReadyDist = 0.0f;
     public bool DriftInReady = false;

@@ -92,10 +92,10 @@ public class CollisionRule
         if (ThisCar.StateMgr.CurStateId == "CarOverRollState" || OtherCar.StateMgr.CurStateId == "CarOverRollState")
             return;
 
-        // Controller types are compared by order: anything below inputUser counts as a car that
+        // Controller types are compared by order: anything below User counts as a car that
         // can be overturned, and anything at or above it is a player-side car. An invincible or
         // AI3 ThisCar overturns such a car instead of taking a normal collision.
-        if (OtherCar.CurCtrllerType < GameCar.ControllerType.inputUser && (ThisCar.Info.Status.AttrBuff.Invincible || ThisCar.CurCtrllerType == GameCar.ControllerType.AI3))
+        if (OtherCar.CurCtrllerType < GameCar.ControllerType.User && (ThisCar.Info.Status.AttrBuff.Invincible || ThisCar.CurCtrllerType == GameCar.ControllerType.AI3))
         {
             //硬直车装备翻滚技能免疫碰撞过该翻滚
             OtherCar.StateMgr.RollUp = true;
@@ -134,13 +134,13 @@ public class CollisionRule
             _over = true;
             
         }
-        else if (OtherCar.CurCtrllerType >= GameCar.ControllerType.inputUser && (ThisCar.Info.Status.AttrBuff.Invincible || ThisCar.CurCtrllerType == GameCar.ControllerType.AI3))
+        else if (OtherCar.CurCtrllerType >= GameCar.ControllerType.User && (ThisCar.Info.Status.AttrBuff.Invincible || ThisCar.CurCtrllerType == GameCar.ControllerType.AI3))
         {
             DealWithPileup(ThisCar, OtherCar);
 
             OtherCar.Animator.DipLeftPlayer();
         }
-        else if (ThisCar.CurCtrllerType < GameCar.ControllerType.inputUser && OtherCar.Info.Status.AttrBuff.Invincible)
+        else if (ThisCar.CurCtrllerType < GameCar.ControllerType.User && OtherCar.Info.Status.AttrBuff.Invincible)
         {
             ThisCar.StateMgr.RollUp = true;
             ThisCar.Info.Status.CurLimitSpeed = OtherCar.Info.Status.Speed * _overCarSpeedRadio;
@@ -166,8 +166,8 @@ public class CollisionRule
             RuleManager.Instance.Remove(ThisCar.GUID);
             _over = true;
         }
-        else if (ThisCar.CurCtrllerType < GameCar.ControllerType.inputUser &&
-                OtherCar.CurCtrllerType < GameCar.ControllerType.inputUser && (ThisCar.Info.Status.Reverse || OtherCar.Info.Status.Reverse))
+        else if (ThisCar.CurCtrllerType < GameCar.ControllerType.User &&
+                OtherCar.CurCtrllerType < GameCar.ControllerType.User && (ThisCar.Info.Status.Reverse || OtherCar.Info.Status.Reverse))
         {//判定翻滚
 
             ThisCar.StateMgr.RollFront = true;
@@ -420,7 +420,7 @@ public class CollisionRule
         }
 
         //主动车激流中，被撞车翻车
-        if (activeCar.CurNOS != null && activeCar.CurNOS.IsPlaying && passiveCar.CurCtrllerType < GameCar.ControllerType.BOSS5)
+        if (activeCar.CurNOS != null && activeCar.CurNOS.IsPlaying && passiveCar.CurCtrllerType < GameCar.ControllerType.MAX)
         {
             if (activeCar.StateMgr.LastLaneIndex > activeCar.Info.Status.LaneIndex)//活动车辆左转
             {
@@ -488,7 +488,7 @@ public class CollisionRule
                 _otherCarLastHandlingAddtion = activeCar.Info.Status.AttrBuff.HandlingAddtion;
             // This sets the total handling to _hitedToChangeLaneHandling. For example, a base
             // handling of 2.0 gets an addition of -1.5, so 2.0 + (-1.5) = 0.5.
-            if (activeCar.CurCtrllerType < GameCar.ControllerType.inputUser)
+            if (activeCar.CurCtrllerType < GameCar.ControllerType.User)
                 activeCar.Info.Status.AttrBuff.HandlingAddtion = _hitedToChangeLaneHandling - activeCar.Info.Setting.Attr.Handling;
             activeCar.IsPassivity = true;
             activeCar.StateMgr.ChangeState("CarChangeLaneState");
@@ -521,7 +521,7 @@ public class CollisionRule
                     _thisCarLastHandlingAddtion = passiveCar.Info.Status.AttrBuff.HandlingAddtion;
                 else if (passiveCar.GUID == OtherCar.GUID)
                     _otherCarLastHandlingAddtion = passiveCar.Info.Status.AttrBuff.HandlingAddtion;
-                if (passiveCar.CurCtrllerType < GameCar.ControllerType.inputUser)
+                if (passiveCar.CurCtrllerType < GameCar.ControllerType.User)
                     passiveCar.Info.Status.AttrBuff.HandlingAddtion = _hitedToChangeLaneHandling - passiveCar.Info.Setting.Attr.Handling;
                 passiveCar.IsPassivity = true;
                 passiveCar.StateMgr.ChangeState("CarChangeLaneState");
@@ -614,7 +614,7 @@ public class CollisionRule
             if (hitTarget.CurNOS != null && hitTarget.CurNOS.IsPlaying)
             {
                 // Rear-ending a car other than the player's: the hitter is slowed, and a hit car
-                // below inputUser is kicked to 1.2 times the hitter's speed and forced to change
+                // below User is kicked to 1.2 times the hitter's speed and forced to change
                 // lanes.
                 if (hittedTarget.GUID != GameCarManager.PlayerCarGUID)
                 {
@@ -627,7 +627,7 @@ public class CollisionRule
                     if (hitTarget != null)
                         hitTarget.Animator.DipCrash();
                     logs += StringUtil.Format("{0} hit to limitSpeed {1}\n", hitTarget.GUID, hitTarget.Info.Status.CurLimitSpeed);
-                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.inputUser)
+                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.User)
                     {
                         hittedTarget.Info.Status.SpeedBeforeLimit = hittedTarget.Info.Status.Speed;
                         // For example, a hitter at 50 pushes the hit car to a limit of 60, while
@@ -664,7 +664,7 @@ public class CollisionRule
                         _otherCarLastHandlingAddtion = hittedTarget.Info.Status.AttrBuff.HandlingAddtion;
 
 
-                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.inputUser)
+                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.User)
                         hittedTarget.Info.Status.AttrBuff.HandlingAddtion = _hitedToChangeLaneHandling - hittedTarget.Info.Setting.Attr.Handling;
                     hittedTarget.IsPassivity = true;
                     hittedTarget.StateMgr.ChangeState("CarChangeLaneState");
@@ -692,7 +692,7 @@ public class CollisionRule
                             _thisCarLastHandlingAddtion = hitTarget.Info.Status.AttrBuff.HandlingAddtion;
                         else if (hitTarget.GUID == OtherCar.GUID)
                             _otherCarLastHandlingAddtion = hitTarget.Info.Status.AttrBuff.HandlingAddtion;
-                        if (hitTarget.CurCtrllerType < GameCar.ControllerType.inputUser)
+                        if (hitTarget.CurCtrllerType < GameCar.ControllerType.User)
                             hitTarget.Info.Status.AttrBuff.HandlingAddtion = _hitedToChangeLaneHandling - hitTarget.Info.Setting.Attr.Handling;
                         hitTarget.IsPassivity = true;
                         hitTarget.StateMgr.ChangeState("CarChangeLaneState");
@@ -734,7 +734,7 @@ public class CollisionRule
                     if (hitTarget != null)
                         hitTarget.Animator.DipCrash();
 
-                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.inputUser)
+                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.User)
                     {
                         hittedTarget.Info.Status.SpeedBeforeLimit = hittedTarget.Info.Status.Speed;
                         hittedTarget.Info.Status.CurLimitSpeed = spd * 1.2f;
@@ -766,7 +766,7 @@ public class CollisionRule
                         _thisCarLastHandlingAddtion = hittedTarget.Info.Status.AttrBuff.HandlingAddtion;
                     else if (hittedTarget.GUID == OtherCar.GUID)
                         _otherCarLastHandlingAddtion = hittedTarget.Info.Status.AttrBuff.HandlingAddtion;
-                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.inputUser)
+                    if (hittedTarget.CurCtrllerType < GameCar.ControllerType.User)
                         hittedTarget.Info.Status.AttrBuff.HandlingAddtion = _hitedToChangeLaneHandling - hittedTarget.Info.Setting.Attr.Handling;
                     hittedTarget.IsPassivity = true;
                     hittedTarget.StateMgr.ChangeState("CarChangeLaneState");
@@ -782,7 +782,7 @@ public class CollisionRule
                             _thisCarLastHandlingAddtion = hitTarget.Info.Status.AttrBuff.HandlingAddtion;
                         else if (hitTarget.GUID == OtherCar.GUID)
                             _otherCarLastHandlingAddtion = hitTarget.Info.Status.AttrBuff.HandlingAddtion;
-                        if (hitTarget.CurCtrllerType < GameCar.ControllerType.inputUser)
+                        if (hitTarget.CurCtrllerType < GameCar.ControllerType.User)
                             hitTarget.Info.Status.AttrBuff.HandlingAddtion = _hitedToChangeLaneHandling - hitTarget.Info.Setting.Attr.Handling;
                         hitTarget.IsPassivity = true;
                         hitTarget.StateMgr.ChangeState("CarChangeLaneState");
@@ -823,7 +823,7 @@ public class CollisionRule
         }
     }
     /// <summary>
-    /// Head-on collision. A car below inputUser overturns. Any other car is slowed by
+    /// Head-on collision. A car below User overturns. Any other car is slowed by
     /// HeadOnSpeedRadio, loses a life, and fires its hit callback, using the NOS callback while NOS
     /// is playing.
     /// </summary>
@@ -832,7 +832,7 @@ public class CollisionRule
 
         string logs = "";
 
-        if (activeCar.CurCtrllerType < GameCar.ControllerType.inputUser)
+        if (activeCar.CurCtrllerType < GameCar.ControllerType.User)
         {//下坡车辆
             activeCar.StateMgr.RollFront = true;
             // Unlike the overturn branches, the limit here comes from the car's own speed, scaled
@@ -872,7 +872,7 @@ public class CollisionRule
             logs += StringUtil.Format("{0} slow down {1}\n", activeCar.GUID, activeCar.Info.Status.CurLimitSpeed);
         }
 
-        if (passiveCar.CurCtrllerType < GameCar.ControllerType.inputUser)
+        if (passiveCar.CurCtrllerType < GameCar.ControllerType.User)
         {//被撞的下坡车辆
             passiveCar.StateMgr.RollFront = true;
             // The passive car takes the active car's speed, read after the active car's limit was

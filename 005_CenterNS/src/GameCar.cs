@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Debug = Trace.Debug;
 
 /// <summary>
 /// Each instance builds the car asynchronously, so most members stay unset until OnCarCreate runs;
@@ -815,7 +814,7 @@ public class GameCar : Car
                             StateMgr.IsReadyForPerfect = false;
                         }
                         else
-                            StateMgr.DriftResult = TurnResult.Success;
+                            StateMgr.DriftResult = TurnResult.Good;
 
                         // The speed cap is lifted and the entry speed is held for the whole drift;
                         // turning it off restores the limit.

@@ -35,10 +35,10 @@ public class GameCarAudio {
 
 	public void CreateFXs()
 	{
-		// Sounds are built only when the controller type is AWAY or later in the enum order.
+		// Sounds are built only when the controller type is User or later in the enum order.
 		// Sources arrive later through the task manager, so every field may still be null; hence
 		// the null checks elsewhere.
-		if(!(_car.GetCurController().Type < DriverController.ControllerType.AWAY))
+		if(!(_car.GetCurController().Type < GameCar.ControllerType.User))
 		{
 			CreateSoundEffectTask cseEngine = new CreateSoundEffectTask(_car.AudioMgr, 
 				SFX_EngineDataName, _car.CarObj.Dp_OriginalPoint.parent.gameObject);

@@ -211,7 +211,7 @@ public class PlayManager
 			// TerminalPointPassID is the index of the first Terminal entry.
 			for (int i = 0; i < _passPointInfoList.Count; i++)
 			{
-				if (_passPointInfoList[i].Type == PassPointInfo.PointType.Terminal)
+				if (_passPointInfoList[i].Type == PassPointInfo.PointType.TerminalPoint)
 				{
 					TerminalPointPassID = i;
 					break;
@@ -447,7 +447,7 @@ public class PlayManager
 				{
 					break;
 				}
-			case PassPointInfo.PointType.Check:
+			case PassPointInfo.PointType.CheckPoint:
 				{
 					// Checkpoint time is _passCountDown times that entry's ratio, e.g. 20 * 0.5
 					// adds 10 seconds.
@@ -456,7 +456,7 @@ public class PlayManager
 					_playerCar.EventListener.OnArriveCheckPoint();
 					break;
 				}
-			case PassPointInfo.PointType.Terminal:
+			case PassPointInfo.PointType.TerminalPoint:
 				{
 					if (PlayerCarArriveTerminalHander != null)
 						PlayerCarArriveTerminalHander();
@@ -507,11 +507,11 @@ public class PlayManager
 					AreaManager.Instance.ReturnPassPointNullToPool(one);
 					AreaManager.Instance.ReturnPassPointNullToPool(two);
 					break;
-				case PassPointInfo.PointType.Check:
+				case PassPointInfo.PointType.CheckPoint:
 					AreaManager.Instance.ReturnPassPointCheckToPool(one);
 					AreaManager.Instance.ReturnPassPointCheckToPool(two);
 					break;
-				case PassPointInfo.PointType.Terminal:
+				case PassPointInfo.PointType.TerminalPoint:
 					AreaManager.Instance.ReturnPassPointTerminalToPool(one);
 					AreaManager.Instance.ReturnPassPointTerminalToPool(two);
 					break;
@@ -553,13 +553,13 @@ public class PlayManager
 			{
 				break;
 			}
-			case PassPointInfo.PointType.Check:
+			case PassPointInfo.PointType.CheckPoint:
 			{
 				_matchCar.CStatus.CountdownTime += _passCountDown * _passPointInfoList[passType].CountDownRadio;
 				_matchCar.EventListener.OnArriveCheckPoint();
 				break;
 			}
-			case PassPointInfo.PointType.Terminal:
+			case PassPointInfo.PointType.TerminalPoint:
 			{
 				// The rival only records reaching the terminal. It ends nothing itself, but turns
 				// the player's later arrival into Behind.
@@ -583,11 +583,11 @@ public class PlayManager
 						AreaManager.Instance.ReturnPassPointNullToPool(one);
 						AreaManager.Instance.ReturnPassPointNullToPool(two);
 						break;
-					case PassPointInfo.PointType.Check:
+					case PassPointInfo.PointType.CheckPoint:
 						AreaManager.Instance.ReturnPassPointCheckToPool(one);
 						AreaManager.Instance.ReturnPassPointCheckToPool(two);
 						break;
-					case PassPointInfo.PointType.Terminal:
+					case PassPointInfo.PointType.TerminalPoint:
 						AreaManager.Instance.ReturnPassPointTerminalToPool(one);
 						AreaManager.Instance.ReturnPassPointTerminalToPool(two);
 						break;

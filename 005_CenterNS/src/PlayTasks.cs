@@ -58,9 +58,9 @@ public class PlayShowSettlementDlgTask : Task
     public override void Start()
     {
         base.Start();
-        // Only types ordered at or below Lose report a result; settlement is shown for every type
+        // Only types ordered at or below Behind report a result; settlement is shown for every type
         // and the task ends immediately.
-        if (_ptt <= PlayManager.PlayTaskType.Lose && PlayManager.Instance.PlayResultHander != null)
+        if (_ptt <= PlayManager.PlayTaskType.Behind && PlayManager.Instance.PlayResultHander != null)
         {
             PlayManager.Instance.PlayResultHander(_ptt);
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using XNetwork;
 
 /// <summary>
 /// Holds a trap's distance and line on a raceway object.

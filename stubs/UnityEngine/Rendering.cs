@@ -14,6 +14,25 @@ namespace UnityEngine
     public class Texture2D : Texture { }
     public class Cubemap : Texture { }
     public class Sprite : Object { }
+    public class RenderTexture : Texture { }
+
+    public struct Rect
+    {
+        public float x, y, width, height;
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    }
+
+    public static class Screen
+    {
+        public static int width = 1280, height = 720;
+    }
+
+    /// <summary>Immediate-mode GUI draws nothing here.</summary>
+    public static class GUI
+    {
+        public static void Box(Rect position, string text) { }
+        public static void Label(Rect position, string text) { }
+    }
 
     public class Material : Object
     {
@@ -109,6 +128,7 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public int cullingMask = -1;
         public int depth;
+        public RenderTexture targetTexture;
         public static Camera main { get { return Engine.Find("Main Camera") == null ? null : Engine.Find("Main Camera").GetComponent<Camera>(); } }
     }
 
