@@ -70,6 +70,8 @@ class LoadBundleTask : Task
                 LoadWWWTask loadTask = new LoadWWWTask(dependBundles[i], url, delegate(LoadWWWResult lwr)
                 {
                     LoadBundleTask task = (LoadBundleTask)lwr.AsyncState;
+                    // A failed download has no Www; that dependency is skipped.
+                    if (lwr.Www == null) return;
                     byte[] loadData = lwr.Www.bytes;
                     CreateBundleTask createTask = new CreateBundleTask(lwr.Id, loadData, delegate(CreateBundleResult cbr)
                     {
@@ -92,6 +94,8 @@ class LoadBundleTask : Task
         LoadWWWTask mainLoadTask = new LoadWWWTask(_assetName, mainBundleUrl, delegate(LoadWWWResult lwr)
          {
              LoadBundleTask task = (LoadBundleTask)lwr.AsyncState;
+             // A failed download has no Www: finish as for a missing main bundle.
+             if (lwr.Www == null) { task.OnMainBundleCreated(null); return; }
              byte[] loadData = lwr.Www.bytes;
              CreateBundleTask createTask = new CreateBundleTask(lwr.Id, loadData, delegate(CreateBundleResult cbr)
              {

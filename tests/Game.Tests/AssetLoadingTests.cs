@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class AssetLoadingTests
+{
+    [Fact]
+    public void LoadBundleAsyncHandsBackThePrefabAfterItsDependencyAndUnloadsBoth()
+    {
+        World.New();
+        World.Manifest("car/npccar/car_a: effect/common");
+        World.Bundle("effect/common", "scene CommonFx");
+        World.Bundle("car/npccar/car_a", "asset Car_A GameObject", ". 0,0,0 Animator", "Body 0,0.5,0 Renderer ParticleSystem");
+        World.StartApp();
+
+        LoadObjectResult got = null;
+        bool dependencyLoaded = false;
+        Root.Instance.AssetMgr.LoadBundleAsync("Car/NPCCar/Car_A", r =>
+        {
+            got = r;
+            dependencyLoaded = Application.LoadLevelAdditiveAsync("CommonFx") != null;
+        }, "state");
+        Assert.True(Engine.RunUntil(() => got != null, 30));
+
+        GameObject car = (GameObject)got.Obj;
+        Transform body = car.transform.Find("Body");
+        Assert.Equal(new object[] { 0, "state", "Car_A" }, new object[] { got.ResponseCode, got.AsyncState, car.name });
+        Assert.NotNull(car.GetComponent<Animator>());
+        Assert.Equal(new Vector3(0, 0.5f, 0), body.localPosition);
+        Assert.NotNull(body.GetComponent<Renderer>());
+        Assert.NotNull(body.GetComponent<ParticleSystem>());
+        Assert.True(dependencyLoaded);
+        Assert.Null(Application.LoadLevelAdditiveAsync("CommonFx"));
+    }
+
+    [Fact]
+    public void LoadSceneAsyncAddsTheScenesRootAndUnloadsItsBundle()
+    {
+        World.New();
+        World.Manifest();
+        World.Bundle("scene/area01", "scene Area01", "Road 0,0,5 Renderer");
+        World.StartApp();
+
+        LoadSceneResult got = null;
+        Root.Instance.AssetMgr.LoadSceneAsync("Scene/Area01", true, r => got = r, 7);
+        Assert.True(Engine.RunUntil(() => got != null, 30));
+
+        Assert.Equal(new object[] { "Area01", 7 }, new object[] { got.SceneName, got.AsyncState });
+        Assert.NotNull(GameObject.Find("Area01/Road").GetComponent<Renderer>());
+        Assert.Null(Application.LoadLevelAdditiveAsync("Area01"));
+    }
+
+    [Fact]
+    public void WwwResourcesAndBundleJobsRunOneAtATimeInCallOrder()
+    {
+        World.New();
+        World.Manifest();
+        World.Bundle("fx/spark", "asset Spark GameObject");
+        Application.dataPath = Application.persistentDataPath;
+        Directory.CreateDirectory(Application.dataPath + "/Resources/UI");
+        File.WriteAllText(Application.dataPath + "/Resources/UI/Logo", "asset Logo GameObject\nIcon 1,2,3");
+        File.WriteAllText(World.DataDir + "note.txt", "hello");
+        World.StartApp();
+
+        AssetManager mgr = Root.Instance.AssetMgr;
+        List<string> order = new List<string>();
+        string text = null;
+        Object logo = null;
+        mgr.LoadBundleAsync("Fx/Spark", r => order.Add(r.Id), null);
+        mgr.LoadWWWAsync("note", Utility.Instance.AppDataUrl + "note.txt", r => { order.Add(r.Id); text = r.Www.text; }, null);
+        AsyncRequest last = mgr.LoadResourcesAsync("UI/Logo", r => { order.Add(r.Id); logo = r.Obj; }, null);
+        World.Frames(2);
+        Assert.Empty(order);
+        Assert.True(Engine.RunUntil(() => last.IsDone, 30));
+
+        Assert.Equal(new[] { "Fx/Spark", "note", "UI/Logo" }, order);
+        Assert.Equal("hello", text);
+        Assert.Equal(new Vector3(1, 2, 3), ((GameObject)logo).transform.Find("Icon").localPosition);
+    }
+
+    [Fact]
+    public void StopAllTaskDropsTheQueueAndLaterJobsStillRun()
+    {
+        World.New();
+        World.Manifest();
+        World.Bundle("fx/spark", "asset Spark GameObject");
+        World.StartApp();
+
+        AssetManager mgr = Root.Instance.AssetMgr;
+        List<string> done = new List<string>();
+        mgr.LoadBundleAsync("Fx/Spark", r => done.Add("dropped"), null);
+        mgr.LoadBundleAsync("Fx/Spark", r => done.Add("dropped"), null);
+        mgr.StopAllTask();
+        World.Frames(20);
+        Assert.Empty(done);
+
+        mgr.LoadBundleAsync("Fx/Spark", r => done.Add(r.Obj.name), null);
+        Assert.True(Engine.RunUntil(() => done.Count > 0, 30));
+        Assert.Equal(new[] { "Spark" }, done);
+    }
+
+    [Fact]
+    public void AMissingBundleCallsBackWithCode1AndTheQueueGoesOn()
+    {
+        World.New();
+        World.Manifest("fx/spark: fx/missing");
+        World.Bundle("fx/spark", "asset Spark GameObject");
+        World.StartApp();
+
+        List<LoadObjectResult> got = new List<LoadObjectResult>();
+        Root.Instance.AssetMgr.LoadBundleAsync("Fx/Nothing", r => got.Add(r), null);
+        Root.Instance.AssetMgr.LoadBundleAsync("Fx/Spark", r => got.Add(r), null);
+        Assert.True(Engine.RunUntil(() => got.Count == 2, 60));
+
+        Assert.Equal(new object[] { 1, null }, new object[] { got[0].ResponseCode, got[0].Obj });
+        Assert.Equal("Spark", got[1].Obj.name);
+        Assert.Contains(World.Logs, l => l.StartsWith("Error: Download : [file://") && l.Contains("/asset/fx/nothing] failed"));
+        Assert.Contains(World.Logs, l => l.Contains("/asset/fx/missing] failed"));
+        Assert.DoesNotContain(World.Logs, l => l.StartsWith("Exception"));
+    }
+}
