@@ -38,7 +38,7 @@ public class CSVHelper
 
     /// <summary>
     /// Overwrites filePath. Cells are written as-is and joined by commas, so rows may differ in
-    /// length. Encoding.UTF8 writes a byte-order mark first.
+    /// length. UTF-8 is written without a byte-order mark, which ReadCSV would keep in the first cell.
     /// </summary>
     public static void WriteCSV(List<List<string>> table,string filePath)
     {
@@ -48,7 +48,7 @@ public class CSVHelper
         if (!fileInfo.Directory.Exists)
             fileInfo.Directory.Create();
         FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
-        StreamWriter streamWriter = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
+        StreamWriter streamWriter = new StreamWriter(fileStream, new UTF8Encoding(false));
 
         for (int row = 0; row < table.Count; row++)
         {
