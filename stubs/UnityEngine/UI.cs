@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI (not Unity's code): nothing is drawn; widgets hold their state,
-// and a Button's onClick runs its listeners when a host or test calls Invoke (or Press).
+// and a Button's onClick runs its listeners when a host or test calls Invoke.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
