@@ -92,6 +92,7 @@ class LoadBundleTask : Task
         LoadWWWTask mainLoadTask = new LoadWWWTask(_assetName, mainBundleUrl, delegate(LoadWWWResult lwr)
          {
              LoadBundleTask task = (LoadBundleTask)lwr.AsyncState;
+             if (lwr.ResponseCode != 0) { task.OnMainBundleCreated(null); return; }
              byte[] loadData = lwr.Www.bytes;
              CreateBundleTask createTask = new CreateBundleTask(lwr.Id, loadData, delegate(CreateBundleResult cbr)
              {

@@ -109,14 +109,14 @@ public class Car
 				List<Transform> inputPosList = new List<Transform>();
 				inputPosList.Add(CarObj.Dp_Light_RL);
 				CreateEffectTask createTurnLightFXTaskLeft = new CreateEffectTask("Effect/" + Info.Setting.FX.TurnLightDataName, inputPosList, -1);
-				createTurnLightFXTaskLeft.CreateCompleted = OnCreateFXCompleted;
+				createTurnLightFXTaskLeft.CreateCompleted = (name, fx) => Effects[name + "Left"] = fx;
 				_taskMgr.AddTask(createTurnLightFXTaskLeft);
 			}
 			if(!string.IsNullOrEmpty(Info.Setting.FX.TurnLightDataName)){
 				List<Transform> inputPosList = new List<Transform>();
 				inputPosList.Add(CarObj.Dp_Light_RR);
 				CreateEffectTask createTurnLightFXTaskRight = new CreateEffectTask("Effect/" + Info.Setting.FX.TurnLightDataName, inputPosList, -1);
-				createTurnLightFXTaskRight.CreateCompleted = OnCreateFXCompleted;
+				createTurnLightFXTaskRight.CreateCompleted = (name, fx) => Effects[name + "Right"] = fx;
 				_taskMgr.AddTask(createTurnLightFXTaskRight);
 			}
 		}else{
@@ -182,6 +182,7 @@ public class Car
 		}
 
 		CreateSoundEffect();
+		_taskMgr.AddTask(new CallbackTask { CallbackHander = _createFXsCallback });
 	}
 
 	public virtual void DestoryFXs()

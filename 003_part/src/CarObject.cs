@@ -88,11 +88,11 @@ public class CarObject : MonoBehaviour
         // pointing at destroyed objects until they are reassigned below.
         GameObject.Destroy(DataObj.gameObject);
 
-        // Removes the first child of each wheel holder, which is the cloned wheel mesh.
+        // Removes the first child of each wheel holder, which is the cloned wheel mesh, at once:
         // CreateWheels only clones a new wheel when the holder has no "Wheel" child, so this
         // clears the way for the new body's wheels. It assumes each holder has at least one child.
         for (int j = 0; j < WheelObjs.Count; j++)
-            GameObject.Destroy(WheelObjs[j].GetChild(0).gameObject);
+            GameObject.DestroyImmediate(WheelObjs[j].GetChild(0).gameObject);
 
         GameObject body = GameObject.Instantiate(obj) as GameObject;
         body.SetActive(true);

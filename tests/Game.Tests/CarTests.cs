@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class CarTests
+{
+    /// <summary>A car body: collider, body mesh, wheel mesh and the D_* marker nodes CarObject reads.</summary>
+    static string[] Body(string name, string extra = "")
+    {
+        return new[] { "asset " + name + " GameObject", ". 0,0,0 BoxCollider{size=2,1.5,4.4}", "Body 0,0.5,0 MeshRenderer MeshFilter",
+            "Wheel 0,0,0 MeshRenderer", "D_Wheel_FL -0.8,0.35,1.4", "D_Wheel_FR 0.8,0.35,1.4", "D_Wheel_RL -0.8,0.35,-1.3",
+            "D_Wheel_RR 0.8,0.35,-1.3", "D_Light_FL -0.6,0.6,2.1", "D_Light_FR 0.6,0.6,2.1", "D_Light_RL -0.6,0.6,-2.3",
+            "D_Light_RR 0.6,0.6,-2.3", "D_Front 0,0.5,2.2", "D_Rear 0,0.5,-2.4", extra };
+    }
+
+    static void Fx(string name) { World.Bundle("effect/" + name.ToLower(), "asset " + name + " GameObject", ". 0,0,0 ParticleSystem"); }
+
+    static CarSetting Setting(string dataName)
+    {
+        CarSetting s = new CarSetting { CarDataName = dataName, LayerName = "Car" };
+        s.FX.FrontLightDataName = "FX_FrontLight"; s.FX.BrakeLightDataName = "FX_Brake"; s.FX.TurnLightDataName = "FX_Turn";
+        s.FX.TyreSkidmarksDataName = "FX_Skid"; s.FX.InvincibleDataName = "FX_Invincible"; s.FX.CarChangeDataName = "FX_Change";
+        s.SFX.SkidDataName = "Sound/Skid"; s.SFX.HitFront = "Sound/HitFront";
+        return s;
+    }
+
+    static bool On(Effect fx) { return fx.FxObjects[0].activeSelf && fx.FxObjects[0].GetComponent<ParticleSystem>().isPlaying; }
+
+    [Fact]
+    public void CreateBuildsThePlayerCarThenItsEffectsToggleAndItsBodySwaps()
+    {
+        World.New();
+        World.Manifest();
+        World.Bundle("car/player/car_a", Body("Car_A", "D_Light_FL/FX_FrontLight 0,0,0 ParticleSystem"));
+        World.Bundle("car/player/car_b", Body("Car_B"));
+        World.Bundle("car/anim/car_animctrller", "asset Car_AnimCtrller RuntimeAnimatorController");
+        foreach (string fx in new[] { "FX_Brake", "FX_Turn", "FX_Skid", "FX_Invincible", "FX_Change" }) Fx(fx);
+        World.Bundle("sound/skid", "asset Skid AudioClip");
+        World.Bundle("sound/hitfront", "asset HitFront AudioClip");
+        World.StartApp();
+
+        Car car = new Car { IsPlayer = true };
+        AsyncResult created = null;
+        car.Create("PlayerCar", Setting("Car/Player/Car_A"), false, null, new Vector3(0, 0, 5), Vector3.forward, ar => created = ar, "state");
+        Assert.True(Engine.RunUntil(() => created != null, 60));
+
+        Assert.Equal(0, created.ResultCode);
+        Assert.Equal("state", created.Param);
+        Transform root = car.CarObj.CarRootObj;
+        Assert.Equal("PlayerCar", root.name);
+        Assert.True(root.gameObject.activeSelf);
+        Assert.Equal(new Vector3(0, 0, 5), root.position);
+        Assert.Same(car.CarObj.DataObj, root.Find("BodyMesh/ChassisMesh/Car_A"));
+        Assert.Equal(-1.4f, car.CarObj.DataObj.localPosition.z, 3);
+        Assert.Equal(new[] { "FrontLeft", "FrontRight", "RearLeft", "RearRight" }, car.CarObj.WheelObjs.ConvertAll(w => w.name));
+        Assert.All(car.CarObj.WheelObjs, w => Assert.True(w.Find("Wheel").gameObject.activeSelf));
+        Assert.False(car.CarObj.DataObj.Find("Wheel").gameObject.activeSelf);
+        Assert.Equal(car.CarObj.DataObj.Find("D_Light_RL").position, car.CarObj.Dp_Light_RL.position);
+        Assert.Same(root.Find("BodyMesh/ChassisMesh/EffectRoot/D_Front"), car.CarObj.Dp_Front);
+        Assert.Equal(4.4f, car.Info.Status.BodyLength, 3);
+        Assert.Equal("Car_AnimCtrller", car.CarObj.GetComponent<Animator>().runtimeAnimatorController.name);
+        Assert.NotNull(car.Animator);
+        Assert.Same(car.CarObj.DataObj.GetComponent<BoxCollider>(), car.ThisCollider);
+        Assert.Equal(10, car.CarObj.DataObj.Find("Body").gameObject.layer);
+
+        // The game's scripts tick a car each frame; CarObject's Update forwards to it.
+        car.CarObj.UpdateEventHander = car.OnObjectUpdate;
+        bool fxsDone = false;
+        car.CreateFXs(() => fxsDone = true);
+        Assert.True(Engine.RunUntil(() => fxsDone, 200));
+        Assert.Equal(new[] { "Effect/FX_Brake", "Effect/FX_TurnLeft", "Effect/FX_TurnRight", "Effect/FX_Invincible", "Effect/FX_Change" },
+            new List<string>(car.Effects.Keys));
+        Assert.Same(car.CarObj.Dp_Light_RR, car.Effects["Effect/FX_TurnRight"].FxObjects[0].transform.parent);
+        Assert.Equal(2, car.AudioSourceList.Count);
+        Assert.Equal(4, car.Effect_TyreSkidmark.Marks.Count);
+
+        car.ToggleFrontLight(true);
+        car.ToggleBrakeLight(true);
+        car.ToggleLeftTurnLight(true);
+        car.ToggleBuffInvincible(true);
+        car.ToggleTyreSkidmark(true);
+        Assert.True(car.CarObj.DataObj.Find("D_Light_FL/FX_FrontLight").GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(On(car.Effects["Effect/FX_Brake"]) && On(car.Effects["Effect/FX_TurnLeft"]) && On(car.Effects["Effect/FX_Invincible"]));
+        Assert.False(On(car.Effects["Effect/FX_TurnRight"]));
+        Assert.True(car.Effect_TyreSkidmark.Marks[0].activeSelf);
+        car.ToggleLeftTurnLight(false);
+        car.ToggleCollision(false);
+        Assert.False(On(car.Effects["Effect/FX_TurnLeft"]));
+        Assert.False(car.ThisCollider.enabled);
+        Assert.True(car.Info.Status.AttrBuff.IgnoreCol);
+
+        car.Start();
+        Assert.Equal(1, car.Info.RigInput.Motor);
+        Assert.Equal(car.Info.Status.LaneIndex, car.Info.Status.HorizontalPosition);
+        car.StartChangeBody("Car/Player/Car_B");
+        Assert.True(On(car.Effects["Effect/FX_Change"]));
+        bool changed = false;
+        car.EventListener.ChangeBodyCompletedHander = () => changed = true;
+        World.Frames(21);   // 0.7 s: the old body and the wheels are hidden
+        Assert.False(root.Find("BodyMesh/WheelMeshs").gameObject.activeSelf);
+        Assert.True(Engine.RunUntil(() => changed, 30));
+        Assert.Equal("Car_B", car.CarObj.DataObj.name);
+        World.Frames(1);
+        Assert.Null(root.Find("BodyMesh/ChassisMesh/Car_A"));
+        Assert.All(car.CarObj.WheelObjs, w => Assert.Equal(1, w.childCount));
+        World.Frames(130);  // 5 s: the change effect stops
+        Assert.False(On(car.Effects["Effect/FX_Change"]));
+
+        car.Stop();
+        Assert.Equal(1, car.Info.RigInput.Brake);
+        Assert.False(car.IsStart);
+        car.Reset();
+        Assert.Equal(0, car.Info.RigInput.Brake);
+        car.Destory();
+        World.Frames(1);
+        Assert.True(car.CarObj == null);
+    }
+
+    [Fact]
+    public void AMissingPrefabEndsInTheCreateCallbacksFailureCode()
+    {
+        World.New();
+        World.Manifest();
+        World.StartApp();
+
+        AsyncResult created = null;
+        Car car = new Car();
+        car.Create("NoCar", Setting("Car/Player/Car_X"), false, null, Vector3.zero, Vector3.forward, ar => created = ar, 7);
+        Assert.True(Engine.RunUntil(() => created != null, 60));
+
+        Assert.Equal(-1, created.ResultCode);
+        Assert.Equal(7, created.Param);
+        Assert.Null(car.CarObj);
+    }
+}
