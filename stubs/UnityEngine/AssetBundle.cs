@@ -5,6 +5,7 @@
 //   asset Car_A GameObject            starts an asset: name and type (any Object type of the build)
 //   . 0,0,0 BoxCollider Animator      one object a line: path from the asset root ("." = root),
 //   Body 0,0.5,0 MeshRenderer         local position, then components (engine or project types);
+//   "Raceway/Lane 0" 0,0,0 LaneObject a path holding spaces is written in double quotes;
 //                                     a component may take values in braces: MaterialList{Name=fire}
 //                                     (pairs split by ';', a vector written x,y,z)
 //   asset EngineL3 AudioClip          other types hold only their name (and brace values)
@@ -126,6 +127,12 @@ namespace UnityEngine
             foreach (string line in lines)
             {
                 string[] t = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (line[0] == '"')
+                {
+                    int q = line.IndexOf('"', 1);
+                    t = (line.Substring(1, q - 1).Replace(' ', '\0') + line.Substring(q + 1)).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    t[0] = t[0].Replace('\0', ' ');
+                }
                 Transform tf = root.transform;
                 if (t[0] != ".")
                     foreach (string part in t[0].Split('/'))

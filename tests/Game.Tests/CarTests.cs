@@ -132,4 +132,109 @@ public class CarTests
         Assert.Equal(7, created.Param);
         Assert.Null(car.CarObj);
     }
+
+    /// <summary>Scene Area01_A: three straight 30 m blocks; lanes 0-2 are 3 m apart, lane 3 lies 10.5 m off lane 2.</summary>
+    static string[] Track()
+    {
+        List<string> l = new List<string> { "scene Area01_A", ". 0,0,0 SceneSetting" };
+        string[] xs = { "0", "-4.5", "-1.5", "1.5", "12" };
+        foreach (string b in new[] { "Block_1", "Block_2", "Block_3" })
+        {
+            l.AddRange(new[] { b + " 0,0,0 BlockObject", b + "/EndPoint 0,0,30", b + "/Cameras/CctvCamera01 0,5,0 LookatTarget", b + "/Raceway 0,0,0 RacewayObject" });
+            for (int i = 0; i < 5; i++)
+            {
+                string c = "\"" + b + "/Raceway/" + (i == 0 ? "MileageRuler" : "Lane " + (i - 1));
+                l.AddRange(new[] { c + "\" " + xs[i] + ",0,0 LaneObject", c + "/Curve\" 0,0,0 BezierCurveObject",
+                    c + "/Curve/Anchor 0/Control 1\" 0,0,10", c + "/Curve/Anchor 1\" 0,0,30", c + "/Curve/Anchor 1/Control 0\" 0,0,-10" });
+            }
+        }
+        return l.ToArray();
+    }
+
+    static GameObject Box(int layer, Vector3 position, Vector3 size)
+    {
+        GameObject go = new GameObject("Box" + layer);
+        go.layer = layer;
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = size;
+        return go;
+    }
+
+    [Fact]
+    public void ANpcCarDrivesAlongTheRacewaysChangesLaneAndSensesWhatIsAhead()
+    {
+        World.New();
+        World.Manifest();
+        World.Bundle("level/area/area01_a", Track());
+        string n = "BodyMesh/ChassisMesh/Car_N";
+        World.Bundle("car/npccar/car_n", "asset Car_N GameObject", ". 0,0,0 BoxCollider{size=2,1.5,4}", n + " 0,0,-1.4", n + "/Body 0,0.5,0 MeshRenderer MeshFilter",
+            n + "/Wheel", n + "/D_Wheel_FL 0,0.35,1.4", n + "/D_Light_FL 0,0.6,2.1", n + "/D_Light_RL 0,0.6,-2.3");
+        World.StartApp();
+
+        // The game's scripts start the track and tick AreaManager each frame.
+        GameObject areaRoot = new GameObject("AreaRoot");
+        areaRoot.AddComponent<ObjectEventListener>().UpdateEventHander = AreaManager.Instance.Update;
+        bool ready = false;
+        AreaManager.Instance.Init(areaRoot.transform, new List<string> { "Area01_A/Block_1", "Area01_A/Block_2", "Area01_A/Block_3" },
+            new List<PassPointInfo>(), () => ready = true);
+        Assert.True(Engine.RunUntil(() => ready, 100));
+        // The editor bakes lane samples into the scene before it is saved.
+        foreach (BlockObject bo in AreaManager.Instance.UsingBlocks) bo.RacewayObj.Bake();
+        RacewayObject first = AreaManager.Instance.UsingBlocks[0].RacewayObj;
+        Assert.Equal(30f, first.TotalMileage, 2);
+
+        // Placed as NPCCarManager.AddNPCCar places traffic, then driven as GameCar's update does.
+        CarSetting setting = new CarSetting { CarDataName = "Car/NPCCar/Car_N", LayerName = "NpcCar", HasAnim = false };
+        setting.Attr.SpeedMax = 108;   // 30 m/s: 0.7 m a frame with the 0.7 speed ratio
+        Car car = new Car();
+        AsyncResult created = null;
+        car.Create("Npc1", setting, true, areaRoot.transform, Vector3.zero, Vector3.forward, ar => created = ar, null);
+        Assert.True(Engine.RunUntil(() => created != null, 60));
+        car.Info.Status.LaneIndex = 1;
+        car.Info.Status.CurRacewayObj = first;
+        car.Info.Status.CurRacewayMileage = 2;
+        car.Info.Status.Speed = 108;
+        car.Start();
+
+        Assert.Equal(2, car.Sense.TryChangeLane(1));
+        Assert.Equal(0, car.Sense.TryChangeLane(-1));
+        GameObject wall = Box(LayerMask.NameToLayer("Terrain"), new Vector3(-3, 1, 15), new Vector3(0.4f, 2, 30));
+        Assert.Equal(-1, car.Sense.TryChangeLane(-1));
+        car.Info.Status.LaneIndex = 2;
+        Assert.Equal(-1, car.Sense.TryChangeLane(1));
+        car.Info.Status.LaneIndex = 1;
+        GameObject.Destroy(wall);
+
+        GameObject other = Box(14, new Vector3(-1.5f, 0.75f, 12), new Vector3(2, 1.5f, 4));
+        GameObject mark = Box(9, new Vector3(-1.5f, 0.75f, 20), new Vector3(3, 1.5f, 0.5f));
+        List<string> hits = new List<string>();
+        car.EventListener.RaycastHitHander = hit => hits.Add(hit.transform.name);
+        car.EventListener.RaycastHitCarHander = list => hits.Add(list.Count + " car " + list[0].transform.name);
+        string outOf = null;
+        AreaManager.Instance.OutOfRacewayHander = (guid, raceway) => outOf = guid + (raceway == first);
+        car.CarObj.UpdateEventHander = () => { car.Motion.MoveAlongRaceway(); car.OnObjectUpdate(); };
+        World.Frames(45);
+        car.CarObj.UpdateEventHander = null;
+
+        Assert.Equal(new[] { "1 car Box14", "Box9" }, hits);
+        Assert.Equal("Npc1True", outOf);
+        Assert.Same(AreaManager.Instance.UsingBlocks[1].RacewayObj, car.Info.Status.CurRacewayObj);
+        Assert.Equal(45 * 0.7f, car.Info.Status.Mileage, 2);
+        Assert.Equal(2 + 45 * 0.7f - 30, car.Info.Status.CurRacewayMileage, 2);
+        Vector3 lanePoint = car.Info.Status.CurRacewayObj.GetPoint(1, car.Info.Status.CurRacewayMileage).Position;
+        Assert.Equal(-1.5f, lanePoint.x, 2);
+        Assert.InRange(lanePoint.z, 33f, 34f);   // lane 1, 3.5 m into the second block (baked samples lag up to 0.5 m)
+        Assert.True(Vector3.Distance(lanePoint, car.CarObj.CarRootObj.position) < 0.01f);
+
+        car.Motion.ChangeLane(1.5f);
+        lanePoint = car.Info.Status.CurRacewayObj.GetPoint(1, car.Info.Status.CurRacewayMileage).Position;
+        Assert.True(Vector3.Distance(lanePoint + Vector3.right * 1.5f, car.CarObj.CarRootObj.position) < 0.01f);
+
+        Transform cctv = AreaManager.Instance.UsingBlocks[1].transform.Find("Cameras/CctvCamera01");
+        car.ToggleCCTVCamera(true);
+        World.Frames(1);
+        Assert.True(Vector3.Angle(cctv.forward, car.CarObj.CarRootObj.position - cctv.position) < 0.1f);
+        car.ToggleCCTVCamera(false);
+        Assert.False(cctv.gameObject.activeSelf);
+    }
 }
