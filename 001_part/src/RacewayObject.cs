@@ -67,8 +67,8 @@ public class RacewayObject : MonoBehaviour
 		// 【标尺轨道】每间隔SamplePointInterval米，生成一个采样点
 		// 采样点数
 		float num = MileageRuler.BezierCurveObj.Distance / SamplePointInterval;
-		// 舍掉小于0.1的小数部分
-		int mSpNum = (int) (num - num % 0.1f);
+		// 舍掉小数部分
+		int mSpNum = (int) num;
 		// 第一步先根据间隔生成所有采样点
 		MileageRuler.LaneSamplePoints = new SamplePointObject[mSpNum + 1];
 		// Example: a 123 m ruler with a 5 m interval gives num 24.6, so there are 24 regular
