@@ -485,7 +485,7 @@ public class AreaManager
 			Transform passPoint = bo.transform.Find("PassPoint");
 			if (passPoint != null)
 			{
-				for (int m = 0; m < passPoint.childCount; m++)
+				for (int m = passPoint.childCount - 1; m >= 0; m--)
 				{
 					GameObject pointObj = passPoint.GetChild(m).gameObject;
 					string name = pointObj.name.Trim();

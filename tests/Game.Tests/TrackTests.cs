@@ -61,4 +61,124 @@ public class TrackTests
         raceway.ToggleGizmos(true);
         Assert.True(curve.ShowGizmos && raceway.MileageRuler.ShowGizmos && raceway.GetMarkPoint("Finish").ShowGizmos);
     }
+
+    /// <summary>Writes scene bundle "level/area/<scene>": blocks 100 m long with four lanes.</summary>
+    static void Scene(string scene, string extra, params string[] blocks)
+    {
+        List<string> lines = new List<string> { "scene " + scene, ". 0,0,0 SceneSetting", extra };
+        foreach (string b in blocks)
+        {
+            lines.Add(b + "/EndPoint 0,0,100");
+            lines.Add(b + "/Cameras/CctvCamera01 0,5,0 LookatTarget");
+            lines.Add(b + "/SceneHide 0,0,0");
+            lines.AddRange(World.Raceway(b + "/Raceway", 100, -6, -2, 2, 6));
+        }
+        World.Bundle("level/area/" + scene.ToLower(), lines.ToArray());
+    }
+
+    /// <summary>Starts the game and AreaManager.Init as the game's scripts do; true once it calls back.</summary>
+    static bool InitAreas(params string[] rows)
+    {
+        Scene("A01_Road", "# A", "Block_01", "Block_02", "Block_03");
+        foreach (string fx in new[] { "Null", "Check", "Terminal" })
+            World.Bundle("effect/fx_passpoint_" + fx.ToLower(), "asset FX_PassPoint_" + fx + " GameObject", ". 0,0,0 ParticleSystem");
+        World.StartApp();
+        new GameObject("Scripts").AddComponent<AreaTicker>();
+        // The editor bakes each raceway into its scene; the text format keeps no references, so a
+        // block is baked here as it enters.
+        AreaManager.Instance.BlockChangedHander = bo => { if (!bo.RacewayObj.HasBaked) bo.RacewayObj.Bake(); };
+        List<PassPointInfo> passes = new List<PassPointInfo> {
+            new PassPointInfo { Mileage = 50 },
+            new PassPointInfo { Type = PassPointInfo.PointType.CheckPoint, Mileage = 120 },
+            new PassPointInfo { Type = PassPointInfo.PointType.TerminalPoint, Mileage = 100 } };
+        bool done = false;
+        AreaManager.Instance.Init(new GameObject("AreaRoot").transform, new List<string>(rows), passes, () => done = true);
+        return Engine.RunUntil(() => done, 60);
+    }
+
+    class AreaTicker : MonoBehaviour
+    {
+        void Update() { AreaManager.Instance.Update(); }
+    }
+
+    static List<string> Gates(BlockObject bo)
+    {
+        List<string> gates = new List<string>();
+        foreach (Transform g in bo.transform.Find("PassPoint"))
+            gates.Add(g.name + " " + System.Math.Round(g.position.x) + "," + System.Math.Round(g.position.z));
+        return gates;
+    }
+
+    [Fact]
+    public void AreaManagerStreamsBlocksPlacesGatesAndRestoresSceneSettings()
+    {
+        World.New();
+        World.Manifest();
+        Scene("B01_Road", "TreeSpot 0,0,10 VisibleObject{DataName=Level/Prefab/Tree}", "Block_01", "Block_02", "Block_03");
+        World.Bundle("level/prefab/tree", "asset Tree GameObject", ". 0,0,0 MeshRenderer");
+        RenderSettings.fogDensity = 0.5f;
+        AreaManager areas = AreaManager.Instance;
+        Assert.True(InitAreas("A01_Road/Block_01", "A01_Road/Block_02", "A01_Road/Block_03", "B01_Road/Block_01",
+            "B01_Road/Block_02", "B01_Road/Block_03", "B01_Road/Block_01", "B01_Road/Block_02", "B01_Road/Block_03"));
+
+        Assert.Equal(new[] { "Block_01", "Block_02", "Block_03" }, areas.UsingBlocks.ConvertAll(b => b.name));
+        Near(new Vector3(0, 0, 200), areas.UsingBlocks[2].transform.position);
+        Assert.Same(areas.UsingBlocks[1].RacewayObj, areas.UsingBlocks[0].RacewayObj.NextRacewayObject);
+        Assert.False(areas.UsingBlocks[0].SceneHideObj.activeSelf);
+        Assert.Equal(0f, RenderSettings.fogDensity);
+        Assert.NotNull(GameObject.Find("B01_Road"));
+
+        areas.StartPass(areas.UsingBlocks[0].RacewayObj, 0);
+        Assert.Equal(new[] { "FX_PassPoint_Check -4,50", "FX_PassPoint_Check 4,50" }, Gates(areas.UsingBlocks[0]));
+        Assert.Equal(new[] { "FX_PassPoint_Terminal -4,170", "FX_PassPoint_Terminal 4,170" }, Gates(areas.UsingBlocks[1]));
+        Assert.Equal(new[] { "FX_PassPoint_Null -4,270", "FX_PassPoint_Null 4,270" }, Gates(areas.UsingBlocks[2]));
+        Assert.Equal(300f, areas.TotalMileage, 3);
+
+        areas.OnPlayerSamplePointUpdate(areas.UsingBlocks[0].RacewayObj.GetPoint(-1, 30));
+        Near(new Vector3(0, 0, 70), areas.UsingBlocks[1].transform.position);
+
+        Transform holder = areas.UsingBlocks[0].transform.Find("PassPoint");
+        List<Transform> gates = new List<Transform> { holder.GetChild(0), holder.GetChild(1) };
+        List<string> outOf = new List<string>();
+        areas.OutOfRacewayHander = (guid, r) => outOf.Add(guid);
+        areas.OnOutOfRaceway("NpcCar", areas.UsingBlocks[0].RacewayObj);
+        for (int i = 0; i < 4; i++)
+            areas.OnOutOfRaceway(AreaManager.PlayerCarGUID, areas.UsingBlocks[i == 0 ? 0 : 1].RacewayObj);
+        Assert.Equal(5, outOf.Count);
+        // Block 0's gates went back to the Check pool and B01's first block drew them again.
+        Assert.True(gates.TrueForAll(g => g != null && g.parent.parent == areas.UsingBlocks[0].transform));
+        World.Frames(2);
+        Assert.Null(GameObject.Find("A01_Road"));
+        Assert.Equal(new[] { "B01_Road", "B01_Road", "B01_Road" }, areas.UsingBlocks.ConvertAll(b => b.ParentSceneSetting.name));
+        Assert.Equal(new[] { "FX_PassPoint_Check -4,340", "FX_PassPoint_Check 4,340" }, Gates(areas.UsingBlocks[0]));
+
+        BlockObject block = areas.UsingBlocks[0];
+        block.ToggleCCTVCamera(1, true, areas.UsingBlocks[1].transform);
+        World.Frames(1);
+        Transform cctv = block.transform.Find("Cameras/CctvCamera01");
+        Near((areas.UsingBlocks[1].transform.position - cctv.position).normalized, cctv.forward);
+        block.ToggleCCTVCamera(0, false, null);
+        Assert.False(cctv.gameObject.activeSelf);
+
+        SceneSetting sceneB = block.ParentSceneSetting;
+        Transform spot = sceneB.transform.Find("TreeSpot");
+        List<GameObject> created = new List<GameObject>();
+        sceneB.CreateAllVisibleObjs(created.Add);
+        Assert.True(Engine.RunUntil(() => created.Count == 1, 30));
+        Assert.Equal("Tree", spot.GetChild(0).name);
+        created[0].GetComponent<MeshRenderer>().lightmapIndex = 2;
+        RenderSettings.fogColor = Color.red;
+        sceneB.Refresh();
+        RenderSettings.fogColor = Color.black;
+        sceneB.DestoryAllVisibleObjs();
+        Assert.Equal(0, spot.childCount);
+        sceneB.CreateAllVisibleObjs(created.Add);
+        Assert.True(Engine.RunUntil(() => created.Count == 2, 30));
+        Assert.Equal(2, spot.GetChild(0).GetComponent<MeshRenderer>().lightmapIndex);
+        string updated = null;
+        areas.SceneSettingUpdateHander = (name, setting) => updated = name;
+        areas.UpdateSceneSetting(null, block);
+        Assert.Equal(Color.red, RenderSettings.fogColor);
+        Assert.Equal("B01_Road", updated);
+    }
 }
