@@ -181,4 +181,20 @@ public class TrackTests
         Assert.Equal(Color.red, RenderSettings.fogColor);
         Assert.Equal("B01_Road", updated);
     }
+
+    [Fact]
+    public void ARowWithNoSuchBlockIsSkippedAndOneWithNoSuchSceneStopsTheLoad()
+    {
+        World.New();
+        World.Manifest();
+        Assert.True(InitAreas("A01_Road/Block_01", "A01_Road/Block_09", "A01_Road/Block_02"));
+        Assert.Equal(new[] { "Block_01", "Block_02" }, AreaManager.Instance.UsingBlocks.ConvertAll(b => b.name));
+        Assert.Contains("Warning: [AreaManager.AddBlock]There is no block : A01_Road/Block_09", World.Logs);
+
+        bool done = false;
+        AreaManager.Instance.Init(new GameObject("AreaRoot2").transform, new List<string> { "Z01_Gone/Block_01" }, null, () => done = true);
+        World.Frames(60);
+        Assert.False(done);
+        Assert.Contains(World.Logs, l => l.Contains("/asset/level/area/z01_gone] failed"));
+    }
 }
