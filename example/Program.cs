@@ -1,17 +1,9 @@
 // The start: does the host's (Unity's) part and no more. It points the engine stand-in's
 // persistent data path at data/ (or the folder given as the first argument), creates the
-// GameObject "GameApp" with the GameApp component, and runs frames, printing what the game logs.
+// GameObject "GameApp" with the GameApp component, hands in the Lua script layer (which runs
+// script/main.lua) and runs frames, printing what the game logs.
 using System;
 using UnityEngine;
-
-class HostScript : Script
-{
-    public override void Init(Action onCompleted)
-    {
-        Console.WriteLine("Root called back: the manifest is in, the script layer starts");
-        base.Init(onCompleted);
-    }
-}
 
 static class Program
 {
@@ -25,7 +17,7 @@ static class Program
 
         GameObject app = new GameObject("GameApp");
         app.AddComponent<GameApp>();
-        GameApp.Instance.SetScript(new HostScript());
+        GameApp.Instance.SetScript(new LuaScript());
 
         for (int i = 0; i < 90; i++)
             Engine.Frame();
