@@ -7,6 +7,7 @@
 //   Body 0,0.5,0 MeshRenderer         local position, then components (engine or project types);
 //                                     a component may take values in braces: MaterialList{Name=fire}
 //                                     (pairs split by ';', a vector written x,y,z)
+//   "Lane 0/Anchor 1" 0,0,100         a path with spaces in its names is written in double quotes
 //   asset EngineL3 AudioClip          other types hold only their name (and brace values)
 //   asset AssetBundleManifest AssetBundleManifest
 //   car/npccar/car_a: effect/common   under a manifest: a bundle and the bundles it depends on
@@ -126,9 +127,15 @@ namespace UnityEngine
             foreach (string line in lines)
             {
                 string[] t = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                string path = t[0];
+                if (line.StartsWith("\""))
+                {
+                    path = line.Substring(1, line.IndexOf('"', 1) - 1);
+                    t = ("_" + line.Substring(path.Length + 2)).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                }
                 Transform tf = root.transform;
-                if (t[0] != ".")
-                    foreach (string part in t[0].Split('/'))
+                if (path != ".")
+                    foreach (string part in path.Split('/'))
                     {
                         Transform next = tf.Find(part);
                         if (next == null)
