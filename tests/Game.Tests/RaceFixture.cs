@@ -6,13 +6,13 @@ using Xunit;
 
 /// <summary>
 /// A small race world for gameplay tests, built as the game's scripts build one: a started GameApp
-/// whose script layer makes the per-frame manager calls, a track of three straight 200 m blocks of
+/// whose script layer makes the per-frame manager calls, a track of three straight 150 m blocks of
 /// four lanes 3 m apart loaded through AreaManager, car prefab bundles (player "Car/Car_A", traffic
 /// "Car/NPCCar/Car_B") with the effects and sounds a racer loads, and cars placed on the track.
 /// </summary>
 static class RaceFixture
 {
-    public const float BlockLength = 200;
+    public const float BlockLength = 150;
     static readonly float[] LaneX = { -4.5f, -1.5f, 1.5f, 4.5f };
 
     /// <summary>The player car once Player() has started it; the script ticks it each frame.</summary>
@@ -32,12 +32,12 @@ static class RaceFixture
             string block = "Block_" + b;
             scene.Add(block + " 0,0,0 BlockObject");
             scene.Add(block + "/EndPoint 0,0," + BlockLength);
-            scene.Add(block + "/Raceway 0,0,0 RacewayObject");
+            scene.Add(block + "/Raceway 0,0,0 RacewayObject{SamplePointInterval=10}");
             for (int i = -1; i < 4; i++)
             {
                 string c = "\"" + block + "/Raceway/" + (i < 0 ? "MileageRuler" : "Lane " + i);
                 scene.Add(c + "\" " + (i < 0 ? 0 : LaneX[i]) + ",0,0 LaneObject");
-                scene.Add(c + "/Curve\" 0,0,0 BezierCurveObject");
+                scene.Add(c + "/Curve\" 0,0,0 BezierCurveObject{Segment=4}");
                 scene.Add(c + "/Curve/Anchor 0/Control 1\" 0,0," + BlockLength / 3);
                 scene.Add(c + "/Curve/Anchor 1\" 0,0," + BlockLength);
                 scene.Add(c + "/Curve/Anchor 1/Control 0\" 0,0," + -BlockLength / 3);
@@ -105,9 +105,11 @@ static class RaceFixture
     }
 
     /// <summary>The player's car on block 0 at the lane and mileage given, started as the race start does.</summary>
-    public static GameCar Player(int lane = 1, float mileage = 20)
+    public static GameCar Player(int lane = 1, float mileage = 20, float speedMax = 150)
     {
-        GameCar car = Create(GameCarManager.PlayerCarGUID, Setting("Car/Car_A", "Car"), GameCar.ControllerType.User);
+        GameCarSetting setting = Setting("Car/Car_A", "Car");
+        setting.SpeedMax = speedMax;
+        GameCar car = Create(GameCarManager.PlayerCarGUID, setting, GameCar.ControllerType.User);
         car.IsPlayer = true;
         car.IsControlled = true;
         Place(car, AreaManager.Instance.GetBlock(0).RacewayObj, mileage, lane, false);
@@ -124,6 +126,7 @@ static class RaceFixture
         bool npc = type < GameCar.ControllerType.User;
         GameCarSetting setting = Setting(npc ? "Car/NPCCar/Car_B" : "Car/Car_A", npc ? "NpcCar" : "Car");
         setting.SpeedMax = speed;
+        if (npc) setting.Handling = 1;
         GameCar car = Create(Guid.NewGuid().ToString(), setting, type);
         RacewayObject raceway;
         float mileage;
