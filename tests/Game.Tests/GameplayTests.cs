@@ -41,6 +41,14 @@ public class GameplayTests
         Assert.True(player.CurNOS.IsPlaying);
         Assert.True(player.GCAudio._turboLasting.isPlaying);
         Assert.Equal(1, ai.Info.Status.LaneIndex);
+
+        // Out of lives, the race puts the player into rebirth: slow motion for 3 s of real time.
+        player.CStatus.Life = 0;
+        player.StateMgr.ChangeState("CarRebirthState");
+        Assert.Equal(0.15f, Time.timeScale);
+        Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId == "CarRunState", 100));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(3, player.CStatus.Life);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
@@ -92,5 +100,100 @@ public class GameplayTests
         List<GameCar> cars = GameCarManager.Instance.GetCarList().ConvertAll(GameCarManager.Instance.GetCar).FindAll(c => c.IsStart && c != player);
         cars.Sort((a, b) => player.RequestDistance(a).CompareTo(player.RequestDistance(b)));
         return cars;
+    }
+
+    static int Rules()
+    {
+        FieldInfo f = typeof(RuleManager).GetField("_colRules", BindingFlags.NonPublic | BindingFlags.Instance);
+        return ((List<CollisionRule>)f.GetValue(RuleManager.Instance)).Count;
+    }
+
+    /// <summary>The player in lane 1 and a traffic car as given; frames run until the rule for their hit is in.</summary>
+    static GameCar Hit(out GameCar npc, int lane, float distance, bool reverse = false, bool invincible = false, KeyCode key = KeyCode.None)
+    {
+        RaceFixture.Track();
+        RuleManager.Instance.Init();
+        GameCar player = RaceFixture.Player();
+        player.ToggleBuffInvincible(invincible);
+        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, lane, distance, reverse);
+        if (key != KeyCode.None) Key(key, 0);
+        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        return player;
+    }
+
+    [Fact]
+    public void ARearEndSlowsThePlayerPushesTheCarAsideAndRestoresItsHandlingBeforeTheRuleGoes()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 1, 12);
+
+        Assert.Equal(2, player.CStatus.Life);
+        Assert.True(player.Info.Status.CurLimitTime > 0);
+        Assert.Equal("CarChangeLaneState", npc.StateMgr.CurStateId);
+        Assert.Equal(-0.5f, npc.Info.Status.AttrBuff.HandlingAddtion);
+        Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
+        Assert.Equal(0f, npc.Info.Status.AttrBuff.HandlingAddtion);
+        Assert.NotEqual(1, npc.Info.Status.LaneIndex);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void ASideHitSendsThePlayerBackToItsLane()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 2, 2, key: KeyCode.D);
+
+        Assert.Equal(1, player.Info.Status.LaneIndex);
+        Assert.True(player.IsPassivity);
+        Assert.Equal(2, player.CStatus.Life);
+        Assert.Equal(2, npc.CStatus.Life);
+        Assert.Equal(1, player.CStatus.CrashCars);
+        Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
+        Assert.Equal("CarRunState", player.StateMgr.CurStateId);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void AHeadOnHitOverturnsTheOncomingCarWhichGoesBackToItsPool()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 1, 40, true);
+
+        Assert.Equal(2, player.CStatus.Life);
+        Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
+        Assert.NotNull(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
+        Assert.False(npc.IsStart);
+        Assert.True(Engine.RunUntil(() => npc.CarObj.CarRootObj.position.x > 10000, 60));
+        Assert.Equal("CarRunState", npc.StateMgr.CurStateId);
+        Assert.Null(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void AnInvincibleOrBoostingPlayerOverturnsTrafficAndKeepsItsLives()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 1, 12, invincible: true);
+        Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
+        Assert.True(npc.Animator.AnimatorCom.GetBool("RollUp"));
+        Assert.Equal(3, player.CStatus.Life);
+        Assert.Equal(0f, player.Info.Status.CurLimitTime);
+
+        RaceFixture.Track();
+        RuleManager.Instance.Init();
+        player = RaceFixture.Player();
+        player.CurNOS.FillNOSTime = 0.1f;
+        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, 2, 3);
+        World.Frames(5);
+        Key(KeyCode.W, 0);
+        Assert.True(player.CurNOS.IsPlaying);
+        Key(KeyCode.D, 0);
+        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
+        Assert.NotNull(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
+        Assert.Equal(3, player.CStatus.Life);
+        Assert.Equal(1, player.CStatus.CrashCars);
+        Assert.Equal(2, player.Info.Status.LaneIndex);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 }

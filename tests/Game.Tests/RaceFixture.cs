@@ -99,7 +99,7 @@ static class RaceFixture
         GameCar car = GameCarManager.Instance.GetCar(guid);
         car.CreateFXs(() => fxs = true);
         // A car's tasks run in its OnObjectUpdate, which the script calls for the player only once it drives.
-        for (int i = 0; i < 100 && !fxs; i++) { if (car != PlayerCar && guid == GameCarManager.PlayerCarGUID) car.OnObjectUpdate(); Engine.Frame(); }
+        for (int i = 0; i < 100 && !fxs; i++) { if (guid == GameCarManager.PlayerCarGUID) car.OnObjectUpdate(); Engine.Frame(); }
         Assert.True(fxs, guid + "'s effects never came");
         return car;
     }
