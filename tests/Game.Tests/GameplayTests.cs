@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class GameplayTests
+{
+    static void Key(KeyCode key, int frames)
+    {
+        Input.PressKey(key);
+        World.Frames(1);
+        Input.ReleaseKey(key);
+        World.Frames(frames);
+    }
+
+    [Fact]
+    public void ThePlayerDrivesAlongTheRacewayChangesLaneOnKeysAndFiresNOS()
+    {
+        RaceFixture.Track();
+        GameCar player = RaceFixture.Player();
+        GameCar ai = RaceFixture.Car(GameCar.ControllerType.AI3, 3, -20, false, 150);
+        player.CurNOS.FillNOSTime = 1;
+        World.Frames(20);
+
+        Assert.Equal("CarRunState", player.StateMgr.CurStateId);
+        Assert.InRange(player.Info.Status.Mileage, 20, 60);
+        Assert.Equal(Vector3.zero, player.CarObj.CarRootObj.position);
+        float speed = player.Info.Status.Speed;
+        Assert.InRange(speed, 80, 120);
+        Assert.Equal(1f + (speed - 100) / 40, player.GCAudio._engineSource.pitch, 3);
+
+        Key(KeyCode.D, 1);
+        Assert.Equal("CarChangeLaneState", player.StateMgr.CurStateId);
+        World.Frames(20);
+        Assert.Equal(2, player.Info.Status.LaneIndex);
+        Assert.Equal("CarRunState", player.StateMgr.CurStateId);
+        Key(KeyCode.A, 20);
+        Assert.Equal(1, player.Info.Status.LaneIndex);
+
+        Key(KeyCode.W, 1);
+        Assert.True(player.CurNOS.IsPlaying);
+        Assert.True(player.GCAudio._turboLasting.isPlaying);
+        Assert.Equal(1, ai.Info.Status.LaneIndex);
+
+        // Out of lives, the race puts the player into rebirth: slow motion for 3 s of real time.
+        player.CStatus.Life = 0;
+        player.StateMgr.ChangeState("CarRebirthState");
+        Assert.Equal(0.15f, Time.timeScale);
+        Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId == "CarRunState", 100));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(3, player.CStatus.Life);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void TrafficFillsItsPoolsSpawnsBothWaysAndRecyclesCarsThatFallBehind()
+    {
+        RaceFixture.Track();
+        NPCCarManager npcs = NPCCarManager.Instance;
+        npcs.PoolCars = 6;
+        npcs.NpcAIPercentage = 0;
+        npcs.PoolExtCars = 0;
+        npcs.NpcExtPercentages.AddRange(new[] { 0.5f, 0.5f });
+        npcs.NpcDoublePercentage = 0;
+        npcs.NpcExtProb = 0;
+        npcs.SpawnSetting.OneWay = false;
+        List<string> none = new List<string>(), names = new List<string> { "Car_B" };
+        bool ready = false;
+        npcs.Init(RaceFixture.Setting(null, "NpcCar"), names, names, none, none, none, () => ready = true);
+        Assert.True(Engine.RunUntil(() => ready, 300));
+        Assert.Equal(6, npcs.NpcRoot.childCount);
+
+        RuleManager.Instance.Init();
+        GameCar player = RaceFixture.Player(2, 20, 50);
+        npcs.Start();
+        World.Frames(3);
+        List<GameCar> ahead = Started(player);
+        List<GameCar> reverse = ahead.FindAll(c => c.Info.Status.Reverse);
+        Assert.Equal(new float[] { 100, 150 }, ahead.FindAll(c => !c.Info.Status.Reverse).ConvertAll(c => (float)System.Math.Round(player.RequestDistance(c) / 10) * 10));
+        Assert.All(ahead, c => Assert.Equal(c.Info.Status.Reverse, c.Info.Status.LaneIndex < 2));
+        Assert.Equal(new float[] { 100, 200 }, reverse.ConvertAll(c => (float)System.Math.Round(player.RequestDistance(c) / 10) * 10));
+
+        GameCar first = reverse[0];
+        npcs.Pause();
+        Assert.True(Engine.RunUntil(() => player.RequestDistance(first) < -npcs.DestroyDistance - 5, 300));
+        Assert.True(first.IsStart);
+        npcs.Continue();
+        World.Frames(3);
+        Assert.False(first.IsStart);
+        Assert.True(first.CarObj.CarRootObj.position.x > 10000);
+
+        GameCar over = Started(player).Find(c => !c.Info.Status.Reverse);
+        npcs.OnCarOver(over);
+        Assert.False(over.IsStart);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    static List<GameCar> Started(GameCar player)
+    {
+        List<GameCar> cars = GameCarManager.Instance.GetCarList().ConvertAll(GameCarManager.Instance.GetCar).FindAll(c => c.IsStart && c != player);
+        cars.Sort((a, b) => player.RequestDistance(a).CompareTo(player.RequestDistance(b)));
+        return cars;
+    }
+
+    static int Rules()
+    {
+        FieldInfo f = typeof(RuleManager).GetField("_colRules", BindingFlags.NonPublic | BindingFlags.Instance);
+        return ((List<CollisionRule>)f.GetValue(RuleManager.Instance)).Count;
+    }
+
+    /// <summary>The player in lane 1 and a traffic car as given; frames run until the rule for their hit is in.</summary>
+    static GameCar Hit(out GameCar npc, int lane, float distance, bool reverse = false, bool invincible = false, KeyCode key = KeyCode.None)
+    {
+        RaceFixture.Track();
+        RuleManager.Instance.Init();
+        GameCar player = RaceFixture.Player();
+        player.ToggleBuffInvincible(invincible);
+        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, lane, distance, reverse);
+        if (key != KeyCode.None) Key(key, 0);
+        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        return player;
+    }
+
+    [Fact]
+    public void ARearEndSlowsThePlayerPushesTheCarAsideAndRestoresItsHandlingBeforeTheRuleGoes()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 1, 12);
+
+        Assert.Equal(2, player.CStatus.Life);
+        Assert.True(player.Info.Status.CurLimitTime > 0);
+        Assert.Equal("CarChangeLaneState", npc.StateMgr.CurStateId);
+        Assert.Equal(-0.5f, npc.Info.Status.AttrBuff.HandlingAddtion);
+        Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
+        Assert.Equal(0f, npc.Info.Status.AttrBuff.HandlingAddtion);
+        Assert.NotEqual(1, npc.Info.Status.LaneIndex);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void ASideHitSendsThePlayerBackToItsLane()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 2, 2, key: KeyCode.D);
+
+        Assert.Equal(1, player.Info.Status.LaneIndex);
+        Assert.True(player.IsPassivity);
+        Assert.Equal(2, player.CStatus.Life);
+        Assert.Equal(2, npc.CStatus.Life);
+        Assert.Equal(1, player.CStatus.CrashCars);
+        Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
+        Assert.Equal("CarRunState", player.StateMgr.CurStateId);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void AHeadOnHitOverturnsTheOncomingCarWhichGoesBackToItsPool()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 1, 40, true);
+
+        Assert.Equal(2, player.CStatus.Life);
+        Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
+        Assert.NotNull(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
+        Assert.False(npc.IsStart);
+        Assert.True(Engine.RunUntil(() => npc.CarObj.CarRootObj.position.x > 10000, 60));
+        Assert.Equal("CarRunState", npc.StateMgr.CurStateId);
+        Assert.Null(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void AnInvincibleOrBoostingPlayerOverturnsTrafficAndKeepsItsLives()
+    {
+        GameCar npc;
+        GameCar player = Hit(out npc, 1, 12, invincible: true);
+        Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
+        Assert.True(npc.Animator.AnimatorCom.GetBool("RollUp"));
+        Assert.Equal(3, player.CStatus.Life);
+        Assert.Equal(0f, player.Info.Status.CurLimitTime);
+
+        RaceFixture.Track();
+        RuleManager.Instance.Init();
+        player = RaceFixture.Player();
+        player.CurNOS.FillNOSTime = 0.1f;
+        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, 2, 3);
+        World.Frames(5);
+        Key(KeyCode.W, 0);
+        Assert.True(player.CurNOS.IsPlaying);
+        Key(KeyCode.D, 0);
+        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
+        Assert.NotNull(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
+        Assert.Equal(3, player.CStatus.Life);
+        Assert.Equal(1, player.CStatus.CrashCars);
+        Assert.Equal(2, player.Info.Status.LaneIndex);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+}
