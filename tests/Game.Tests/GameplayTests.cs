@@ -53,6 +53,39 @@ public class GameplayTests
     }
 
     [Fact]
+    public void APressOfAInThePerfectZoneDriftsLeftWithSkidMarksUntilTheDriftEndMarker()
+    {
+        RaceFixture.Track();
+        GameCar player = RaceFixture.Player();
+        // Drift markers as a track places them: colliders on the MarkPoint layer beside each other on the raceway.
+        Transform marks = Utility.Instance.CreateGameObject(AreaManager.Instance.GetBlock(0).RacewayObj.transform, "Drift").transform;
+        string[] names = { "L_DriftBegin", "L_DriftPrefectBegin", "L_DriftPrefectEnd", "L_DriftEnd" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject mark = Utility.Instance.CreateGameObject(marks, names[i]);
+            mark.transform.localPosition = new Vector3(0, 0, 60 + 15 * i);
+            mark.AddComponent<BoxCollider>().size = new Vector3(20, 4, 1);
+            mark.layer = LayerMask.NameToLayer("MarkPoint");
+        }
+        Assert.True(Engine.RunUntil(() => player.StateMgr.CurDriveState == CarStateManager.DriveState.DriftPrefect, 200));
+        Assert.Equal("CarDriftState", player.StateMgr.CurStateId);
+
+        Input.PressKey(KeyCode.A);
+        World.Frames(2);
+        Assert.Equal(Car.TurnResult.Perfect, player.StateMgr.DriftResult);
+        Assert.True(player.Animator.AnimatorCom.GetBool("DriftLeft"));
+        Assert.True(player.Effect_TyreSkidmark.IsOn);
+        Assert.True(player.Info.Status.InfiniteLimit);
+
+        Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId == "CarRunState", 200));
+        Input.ReleaseKey(KeyCode.A);
+        Assert.False(player.Animator.AnimatorCom.GetBool("DriftLeft"));
+        Assert.False(player.Effect_TyreSkidmark.IsOn);
+        Assert.Equal(CarStateManager.DriveState.Normal, player.StateMgr.CurDriveState);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
     public void TrafficFillsItsPoolsSpawnsBothWaysAndRecyclesCarsThatFallBehind()
     {
         RaceFixture.Track();

@@ -47,7 +47,7 @@ static class RaceFixture
         World.Bundle("car/car_a", Car("Car_A", ""));
         World.Bundle("car/npccar/car_b", Car("Car_B", "BodyMesh/ChassisMesh/Car_B/"));
         World.Bundle("car/anim/car_animctrller", "asset Car_AnimCtrller RuntimeAnimatorController");
-        foreach (string fx in new[] { "FX_PassPoint_Null", "FX_PassPoint_Check", "FX_PassPoint_Terminal", "FX_SpeedupSmall", "FX_Speed_Color", "FX_VentNOS" })
+        foreach (string fx in new[] { "FX_PassPoint_Null", "FX_PassPoint_Check", "FX_PassPoint_Terminal", "FX_SpeedupSmall", "FX_Speed_Color", "FX_VentNOS", "FX_Skidmark" })
             World.Bundle("effect/" + fx.ToLower(), "asset " + fx + " GameObject", ". 0,0,0 ParticleSystem");
         foreach (string clip in new[] { "EngineL3", "Turbo_Start", "Turbo_Lasting" })
             World.Bundle("sound/" + clip.ToLower(), "asset " + clip + " AudioClip");
@@ -109,6 +109,7 @@ static class RaceFixture
     {
         GameCarSetting setting = Setting("Car/Car_A", "Car");
         setting.SpeedMax = speedMax;
+        setting.FX.TyreSkidmarksDataName = "FX_Skidmark";
         GameCar car = Create(GameCarManager.PlayerCarGUID, setting, GameCar.ControllerType.User);
         car.IsPlayer = true;
         car.IsControlled = true;
