@@ -101,7 +101,7 @@ public class CarRule
         }
         else if (_car.CurCtrllerType >= GameCar.ControllerType.User)
         {
-            // Only controller types at or above AI reach the marker checks, and OnArriveMarkPoint
+            // Only controller types at or above User reach the marker checks, and OnArriveMarkPoint
             // then acts only for the player car.
             OnArriveMarkPoint(_car.GUID, hit);
         }
