@@ -97,6 +97,8 @@ public class CSCompete
 
         if (hitObject.name.EndsWith("checkpoint"))
         {
+            _playerArriveCP = true;
+            OnPlayerArriveCP();
         }
     }
 
@@ -106,6 +108,8 @@ public class CSCompete
 
         if (hitObject.name.EndsWith("checkpoint"))
         {
+            _matchArriveCP = true;
+            OnMatchArriveCP();
         }
     }
 }

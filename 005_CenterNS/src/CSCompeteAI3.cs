@@ -34,7 +34,18 @@ public class CSCompeteAI3 : CSCompete
             return;
         }
 
-        if (!_start || _shutDown)
+        // The chase starts on the first frame there is a controller, as in CSCompetePVP, and fires
+        // the add event once.
+        if (!_start)
+        {
+            if (CSCompeteManager.Instance.CSCompeteAddHander != null)
+            {
+                CSCompeteManager.Instance.CSCompeteAddHander(ID, CType);
+            }
+            _start = true;
+        }
+
+        if (_shutDown)
         {
             return;
         }

@@ -79,6 +79,7 @@ public class Skill {
     /// Subclasses call this base first so the cooldown starts before their own cleanup.
     /// </summary>
     protected virtual void OnPlayEnd() {
+        IsOn = false;
         StartCD();
     }
 
