@@ -7,7 +7,8 @@
 //   Body 0,0.5,0 MeshRenderer         local position, then components (engine or project types);
 //   "Raceway/Lane 0" 0,0,0 LaneObject a path holding spaces is written in double quotes;
 //                                     a component may take values in braces: MaterialList{Name=fire}
-//                                     (pairs split by ';', a vector written x,y,z)
+//                                     (pairs split by ';', a vector written x,y,z, a material
+//                                     by its name: MeshRenderer{material=Ghost})
 //   asset EngineL3 AudioClip          other types hold only their name (and brace values)
 //   asset AssetBundleManifest AssetBundleManifest
 //   car/npccar/car_a: effect/common   under a manifest: a bundle and the bundles it depends on
@@ -196,6 +197,7 @@ namespace UnityEngine
                 string[] p = s.Split(',');
                 return new Vector3(float.Parse(p[0], inv), float.Parse(p[1], inv), float.Parse(p[2], inv));
             }
+            if (type == typeof(Material)) return new Material((Shader)null) { name = s };
             return System.Convert.ChangeType(s, type, inv);
         }
 
