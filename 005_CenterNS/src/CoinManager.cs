@@ -149,6 +149,17 @@ class CreateCoinTask : Task
         _isCompleted = false;
 
         GameObject coin = PoolManager.GetObjectFromPool(CoinManager.Instance.DataName);
+        // The coin is set on its lane point under the raceway, so it moves with the track; an empty
+        // pool skips this coin and the queue goes on.
+        if (coin != null)
+        {
+            SamplePoint point = _curRacewayObj.GetPoint(_laneIndex, _curRacewayMileage);
+            coin.transform.parent = _curRacewayObj.transform;
+            coin.transform.position = point.Position;
+            coin.transform.rotation = point.Rotation;
+            CoinManager.Instance._createdCoins.Add(coin);
+        }
+        _isCompleted = true;
     }
     public override void Update()
     {

@@ -1,0 +1,70 @@
+using UnityEngine;
+using Xunit;
+
+public class PickUpTests
+{
+    /// <summary>The coin prefab (a car root whose first child is "Coin", its data prebuilt) and the player's coin-star effect pool.</summary>
+    static GameCar Track()
+    {
+        RaceFixture.Track();
+        World.Bundle("effect/fx_coin", "asset FX_Coin GameObject", ". 0,0,0 BoxCollider{size=1,2,1} Animator", "Coin 0,0.5,0 MeshRenderer",
+            "BodyMesh/ChassisMesh/FX_Coin 0,0,0");
+        World.Bundle("effect/fx_coinstar", "asset FX_CoinStar GameObject", ". 0,0,0 FxObj ParticleSystem");
+        GameCar player = RaceFixture.Player();
+        player.Info.Setting.FX.CoinStar = "FX_CoinStar";
+        PoolManager.CreatePool("Effect/FX_CoinStar", 5, () => { });
+        return player;
+    }
+
+    [Fact]
+    public void CoinsSpawnAheadUnderDP_PickUpAreCulledBehindAndPickedUpThroughCarRule()
+    {
+        GameCar player = Track();
+        int picked = 0;
+        player.StateMgr.PickUpCoinHander += () => picked++;
+        bool ready = false;
+        PickUpManager.Instance.Reset();
+        PickUpManager.Instance.Init(() => ready = true);
+        GameApp.Instance.gameObject.AddComponent<ScriptCalls>().Tick = () => PickUpManager.Instance.Update();
+        Assert.True(Engine.RunUntil(() => ready, 300), "the coin pool never filled");
+        Assert.Equal(10, PickUpManager.Instance.CacheCoins.Count);
+        Assert.Equal(GameObject.Find("GameApp/DP_PickUp").transform, PickUpManager.Instance.CacheCoins[0].CarObj.CarRootObj.parent);
+
+        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { Lane0Prob = 1, Lane1Prob = 0, Lane2Prob = 0 });
+        PickUpManager.Instance.Start();
+        World.Frames(5);
+        Assert.NotEmpty(PickUpManager.Instance._createdPickUps);
+        GameCar first = PickUpManager.Instance._createdPickUps[0];
+        Assert.Equal(0, first.Info.Status.LaneIndex);
+        Assert.InRange(player.RequestDistance(first), 50, 200);
+        Assert.True(Engine.RunUntil(() => PickUpManager.Instance.CacheCoins.Contains(first), 600), "a coin passed was never culled");
+        Assert.Equal(0, picked);
+
+        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { Lane0Prob = 0, Lane1Prob = 1, Lane2Prob = 0 });
+        Assert.True(Engine.RunUntil(() => picked > 0, 900), "no coin was picked up");
+        Assert.Equal(picked, player.CStatus.Pickups);
+        Assert.Equal(10, PickUpManager.Instance.CacheCoins.Count + PickUpManager.Instance._createdPickUps.Count);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
+    public void CoinManagerSpawnsItsPooledCoinsAheadOnTheirLanes()
+    {
+        GameCar player = Track();
+        bool ready = false;
+        CoinManager.Instance.Reset();
+        CoinManager.Instance.Init(() => ready = true);
+        GameApp.Instance.gameObject.AddComponent<ScriptCalls>().Tick = () => CoinManager.Instance.Update();
+        Assert.True(Engine.RunUntil(() => ready, 30), "the coin pool never filled");
+        CoinManager.Instance.UpdateSetting(new PickUpSpawnSetting { PassMileage = 300, Lane0Prob = 0, Lane1Prob = 0, Lane2Prob = 1 });
+        CoinManager.Instance.Start();
+        World.Frames(10);
+
+        Assert.True(CoinManager.Instance._createdCoins.Count > 1, "the spawn queue stopped at its first coin");
+        foreach (GameObject coin in CoinManager.Instance._createdCoins)
+        {
+            Assert.InRange(coin.transform.position.z, 20, 200);
+            Assert.Equal(3f, coin.transform.position.x, 2);
+        }
+    }
+}
