@@ -30,7 +30,7 @@ public class PickUpTests
         Assert.Equal(10, PickUpManager.Instance.CacheCoins.Count);
         Assert.Equal(GameObject.Find("GameApp/DP_PickUp").transform, PickUpManager.Instance.CacheCoins[0].CarObj.CarRootObj.parent);
 
-        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { Lane0Prob = 1, Lane1Prob = 0, Lane2Prob = 0 });
+        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { PassMileage = 500, Lane0Prob = 1, Lane1Prob = 0, Lane2Prob = 0 });
         PickUpManager.Instance.Start();
         World.Frames(5);
         Assert.NotEmpty(PickUpManager.Instance._createdPickUps);
@@ -40,7 +40,7 @@ public class PickUpTests
         Assert.True(Engine.RunUntil(() => PickUpManager.Instance.CacheCoins.Contains(first), 600), "a coin passed was never culled");
         Assert.Equal(0, picked);
 
-        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { Lane0Prob = 0, Lane1Prob = 1, Lane2Prob = 0 });
+        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { PassMileage = 500, Lane0Prob = 0, Lane1Prob = 1, Lane2Prob = 0 });
         Assert.True(Engine.RunUntil(() => picked > 0, 900), "no coin was picked up");
         Assert.Equal(picked, player.CStatus.Pickups);
         Assert.Equal(10, PickUpManager.Instance.CacheCoins.Count + PickUpManager.Instance._createdPickUps.Count);
