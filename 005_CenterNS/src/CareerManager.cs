@@ -44,6 +44,7 @@ public class CareerManager
     private MissionInfo _missionInfo = null;
     bool _missionCompleted = false;
     bool _bonusCompleted = false;
+    bool _winQueued = false;
 
     float _currentCountdown = 0;
     GameCar _playerCar = null;
@@ -93,6 +94,7 @@ public class CareerManager
     public void Start()
     {
         _missionCompleted = false;
+        _winQueued = false;
         _bonusCompleted = false;
         _currentCountdown = 0;
     }
@@ -100,6 +102,7 @@ public class CareerManager
     public void ReStart()
     {
         _missionCompleted = false;
+        _winQueued = false;
         _bonusCompleted = false;
         _currentCountdown = 0;
     }
@@ -120,15 +123,18 @@ public class CareerManager
     }
 
     /// <summary>
-    /// Both flags are always reported, but Win is queued only when the mission is completed.
+    /// Both flags are always reported, but Win is queued only when the mission is completed, and once.
     /// </summary>
     public void TriggerMissionResult()
     {
         if (MissionResultHander != null)
             MissionResultHander(_missionCompleted, _bonusCompleted);
 
-        if (_missionCompleted)
+        if (_missionCompleted && !_winQueued)
+        {
+            _winQueued = true;
             PlayManager.Instance.AddTask(PlayManager.PlayTaskType.Win);
+        }
     }
 
     private void OnPlayerCar_ArriveTerminal()

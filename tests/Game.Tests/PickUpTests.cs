@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -66,5 +67,38 @@ public class PickUpTests
             Assert.InRange(coin.transform.position.z, 20, 200);
             Assert.Equal(3f, coin.transform.position.x, 2);
         }
+    }
+
+    [Fact]
+    public void ACareerMissionCountsThePlayersCoinsAndQueuesOneWin()
+    {
+        GameCar player = Track();
+        List<PlayManager.PlayTaskType> results = new List<PlayManager.PlayTaskType>();
+        List<int> progress = new List<int>();
+        PlayManager.Instance.Init(PlayManager.PlayMode.Countdown_NoCheck_NoTerminal, 60, new List<PassPointInfo> { new PassPointInfo { CountDownRadio = 1 } }, player, null);
+        PlayManager.Instance.PlayResultHander = t => results.Add(t);
+        PlayManager.Instance.ShowSettlementDlgHander = t => { };
+        CareerManager.MissionInfo mission = new CareerManager.MissionInfo { Type = PlayManager.SettlementType.CollectCoins, Goal = 2, Bonus = 30 };
+        CareerManager.Instance.Init(1, mission, player);
+        CareerManager.Instance.MissionProgressChangedHander = n => progress.Add(n);
+        bool completed = false, bonus = false;
+        CareerManager.Instance.MissionResultHander = (m, b) => { completed = m; bonus = b; };
+        PlayManager.Instance.Start();
+        CareerManager.Instance.Start();
+        bool ready = false;
+        PickUpManager.Instance.Reset();
+        PickUpManager.Instance.Init(() => ready = true);
+        GameApp.Instance.gameObject.AddComponent<ScriptCalls>().Tick = () => { PickUpManager.Instance.Update(); PlayManager.Instance.Update(); };
+        Assert.True(Engine.RunUntil(() => ready, 300), "the coin pool never filled");
+        PickUpManager.Instance.UpdateSetting(new PickUpSpawnSetting { PassMileage = 250, Lane0Prob = 0, Lane1Prob = 1, Lane2Prob = 0 });
+        PickUpManager.Instance.Start();
+
+        Assert.True(Engine.RunUntil(() => player.CStatus.Pickups == 1, 600), "no coin was picked up");
+        Assert.False(completed);
+        Assert.True(Engine.RunUntil(() => player.CStatus.Pickups == 3, 900), "the coins after the goal were not picked up");
+        Assert.Equal(new[] { 1, 2, 3 }, progress);
+        Assert.True(completed);
+        Assert.True(bonus);
+        Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, results);
     }
 }
