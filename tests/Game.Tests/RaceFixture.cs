@@ -32,16 +32,7 @@ static class RaceFixture
             string block = "Block_" + b;
             scene.Add(block + " 0,0,0 BlockObject");
             scene.Add(block + "/EndPoint 0,0," + BlockLength);
-            scene.Add(block + "/Raceway 0,0,0 RacewayObject{SamplePointInterval=10}");
-            for (int i = -1; i < 4; i++)
-            {
-                string c = "\"" + block + "/Raceway/" + (i < 0 ? "MileageRuler" : "Lane " + i);
-                scene.Add(c + "\" " + (i < 0 ? 0 : LaneX[i]) + ",0,0 LaneObject");
-                scene.Add(c + "/Curve\" 0,0,0 BezierCurveObject{Segment=4}");
-                scene.Add(c + "/Curve/Anchor 0/Control 1\" 0,0," + BlockLength / 3);
-                scene.Add(c + "/Curve/Anchor 1\" 0,0," + BlockLength);
-                scene.Add(c + "/Curve/Anchor 1/Control 0\" 0,0," + -BlockLength / 3);
-            }
+            scene.AddRange(World.Raceway(block + "/Raceway", BlockLength, LaneX, "{SamplePointInterval=10}", "{Segment=4}"));
         }
         World.Bundle("level/area/area01_road", scene.ToArray());
         World.Bundle("car/car_a", Car("Car_A", ""));

@@ -15,7 +15,7 @@ public class TrackTests
         World.New(RuntimePlatform.WindowsEditor);
         World.Manifest("level/block:");
         List<string> lines = new List<string> { "asset Block GameObject" };
-        lines.AddRange(World.Raceway("Raceway", 100, 0, 4));
+        lines.AddRange(World.Raceway("Raceway", 100, new float[] { 0, 4 }));
         World.Bundle("level/block", lines.ToArray());
         World.StartApp();
         GameObject prefab = null;
@@ -71,7 +71,7 @@ public class TrackTests
             lines.Add(b + "/EndPoint 0,0,100");
             lines.Add(b + "/Cameras/CctvCamera01 0,5,0 LookatTarget");
             lines.Add(b + "/SceneHide 0,0,0");
-            lines.AddRange(World.Raceway(b + "/Raceway", 100, -6, -2, 2, 6));
+            lines.AddRange(World.Raceway(b + "/Raceway", 100, new float[] { -6, -2, 2, 6 }));
         }
         World.Bundle("level/area/" + scene.ToLower(), lines.ToArray());
     }

@@ -64,16 +64,17 @@ static class World
 
     /// <summary>
     /// Bundle lines of a straight raceway at path root (its parent is the block): a MileageRuler
-    /// on x = 0 and a "Lane n" at each given x, each curve running from z = 0 to z = length.
+    /// on x = 0 and a "Lane n" at each given x, each curve running from z = 0 to z = length; the
+    /// optional brace values go to the RacewayObject and to each BezierCurveObject.
     /// </summary>
-    public static List<string> Raceway(string root, int length, params int[] laneX)
+    public static List<string> Raceway(string root, float length, float[] laneX, string racewayValues = "", string curveValues = "")
     {
-        List<string> lines = new List<string> { root + " 0,0,0 RacewayObject" };
+        List<string> lines = new List<string> { root + " 0,0,0 RacewayObject" + racewayValues };
         for (int i = -1; i < laneX.Length; i++)
         {
             string c = "\"" + root + "/" + (i < 0 ? "MileageRuler" : "Lane " + i);
             lines.Add(c + "\" " + (i < 0 ? 0 : laneX[i]) + ",0,0 LaneObject");
-            lines.Add(c + "/Curve\" 0,0,0 BezierCurveObject");
+            lines.Add(c + "/Curve\" 0,0,0 BezierCurveObject" + curveValues);
             lines.Add(c + "/Curve/Anchor 0/Control 1\" 0,0," + length / 3);
             lines.Add(c + "/Curve/Anchor 1\" 0,0," + length);
             lines.Add(c + "/Curve/Anchor 1/Control 0\" 0,0," + -length / 3);
