@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object { }
 
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorUpdateMode { UnscaledTime = 2 }
 
     public struct AnimatorStateInfo
     {
@@ -39,10 +39,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { _params[name] = value; }
         public float GetFloat(string name) { object v; return _params.TryGetValue(name, out v) ? (float)v : 0f; }
         public void SetInteger(string name, int value) { _params[name] = value; }
-        public int GetInteger(string name) { object v; return _params.TryGetValue(name, out v) ? (int)v : 0; }
-        /// <summary>A trigger stays set until ResetTrigger (no state machine consumes it).</summary>
+        /// <summary>A trigger stays set (no state machine consumes it).</summary>
         public void SetTrigger(string name) { _params[name] = true; }
-        public void ResetTrigger(string name) { _params.Remove(name); }
 
         /// <summary>Plays a state of the base layer ("Base" is "Base Layer.Base").</summary>
         public void Play(string stateName) { _state.fullPathHash = StringToHash("Base Layer." + stateName); _state.normalizedTime = 0; }

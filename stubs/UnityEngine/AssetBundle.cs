@@ -49,8 +49,6 @@ namespace UnityEngine
             return _assets.TryGetValue(name, out o) ? o : null;
         }
 
-        public string[] GetAllAssetNames() { return new List<string>(_assets.Keys).ToArray(); }
-
         /// <summary>Its scenes can no longer be loaded; with true its assets are destroyed too.</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -227,8 +225,6 @@ namespace UnityEngine
     public class AssetBundleManifest : Object
     {
         internal Dictionary<string, string[]> dependencies = new Dictionary<string, string[]>();
-
-        public string[] GetAllAssetBundles() { return new List<string>(dependencies.Keys).ToArray(); }
 
         /// <summary>Direct and indirect dependencies of a bundle; none for a bundle it does not list.</summary>
         public string[] GetAllDependencies(string assetBundleName)

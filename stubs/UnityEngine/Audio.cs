@@ -2,10 +2,7 @@
 // settings and playing flag so code can read back what it set.
 namespace UnityEngine
 {
-    public class AudioClip : Object
-    {
-        public float length;
-    }
+    public class AudioClip : Object { }
 
     public class AudioListener : Behaviour { }
 

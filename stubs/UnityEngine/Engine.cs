@@ -1,5 +1,5 @@
 // Stand-in for the Unity player's frame loop (not Unity's code). The host calls Engine.Frame()
-// once per frame: pending Start, Update, Invoke/InvokeRepeating timers, coroutines, LateUpdate,
+// once per frame: pending Start, Update, InvokeRepeating timers, coroutines, LateUpdate,
 // end-of-frame coroutines, then the frame's Destroy calls. Time is simulated with a fixed Step.
 // An exception thrown from a message is logged, as Unity does, and the frame goes on.
 using System;
@@ -154,16 +154,6 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
-        internal static void Send(GameObject go, string method, object value)
-        {
-            foreach (Component c in go.components.ToArray())
-                if (c is MonoBehaviour)
-                {
-                    if (value != null && FindMethod(c.GetType(), method, 1) != null) Call(c, method, value);
-                    else Call(c, method);
-                }
-        }
-
         internal static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -316,11 +306,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in _coroutines) if (co.owner == owner) co.done = true;
-        }
-
         static void Advance(Coroutine co)
         {
             try
@@ -329,7 +314,6 @@ namespace UnityEngine
             }
             catch (Exception e) { co.done = true; Debug.LogException(e); return; }
             co.wait = co.routine.Current;
-            co.resumeAt = co.wait is WaitForSeconds ? Time.time + ((WaitForSeconds)co.wait).seconds : 0;
         }
 
         static void RunCoroutines(bool endOfFrame)
@@ -339,8 +323,7 @@ namespace UnityEngine
                 if (co.done || co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
                 object w = co.wait;
                 if ((w is WaitForEndOfFrame) != endOfFrame) continue;
-                bool ready = w is WaitForSeconds ? Time.time >= co.resumeAt
-                    : w is WWW ? ((WWW)w).isDone
+                bool ready = w is WWW ? ((WWW)w).isDone
                     : w is AsyncOperation ? ((AsyncOperation)w).isDone
                     : w is Coroutine ? ((Coroutine)w).done
                     : true;
@@ -352,16 +335,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
         {
             _invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + time, Rate = rate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            _invokes.RemoveAll(e => e.Owner == owner && (method == null || e.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Exists(e => e.Owner == owner && e.Method == method);
         }
     }
 }

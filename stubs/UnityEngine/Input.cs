@@ -6,9 +6,9 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+        None = 0,
+        A = 97, D = 100, W = 119,
+        UpArrow = 273, RightArrow = 275, LeftArrow = 276
     }
 
     public static class Input
@@ -19,7 +19,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { _pressNext.Add(key); }
         public static void ReleaseKey(KeyCode key) { _releaseNext.Add(key); }
 
-        public static bool GetKey(KeyCode key) { return _held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
 

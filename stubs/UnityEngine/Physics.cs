@@ -39,11 +39,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic;
-        public bool useGravity = true;
         public float mass = 1f;
         public Vector3 velocity;
-        public bool detectCollisions = true;
         public Vector3 angularVelocity;
         /// <summary>No simulation: a force or torque only changes the held velocity (one fixed step).</summary>
         public void AddForce(Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
@@ -61,18 +58,11 @@ namespace UnityEngine
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
-    public class Collision
-    {
-        public Collider collider;
-        public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-    }
+    public class Collision { }
 
     public class Collider2D : Behaviour { }
 
-    public class Collision2D
-    {
-        public Collider2D collider;
-    }
+    public class Collision2D { }
 
     public struct LayerMask
     {
@@ -83,16 +73,13 @@ namespace UnityEngine
             _names[4] = "Water"; _names[5] = "UI";
             _names[8] = "Terrain"; _names[9] = "MarkPoint"; _names[10] = "Car"; _names[14] = "NpcCar";
         }
-        public int value;
         public static int NameToLayer(string layerName) { return Array.IndexOf(_names, layerName); }
-        public static string LayerToName(int layer) { return _names[layer] ?? ""; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
             foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
             return mask;
         }
-        public static implicit operator int(LayerMask m) { return m.value; }
     }
 
     public static class Physics
@@ -102,11 +89,6 @@ namespace UnityEngine
             List<RaycastHit> hits = Cast(new[] { origin }, direction, maxDistance, layerMask, 0);
             hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
             return hits.Count > 0;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(origin, direction, out hitInfo, maxDistance, ~0);
         }
 
         /// <summary>Sweeps the capsule point1-point2 (radius) along direction; every collider it meets.</summary>

@@ -5,10 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
+    public class Shader : Object { }
 
     public class Texture : Object { }
     public class Texture2D : Texture { }
@@ -24,7 +21,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1280, height = 720;
+        public static int width = 1280;
     }
 
     /// <summary>Immediate-mode GUI draws nothing here.</summary>
@@ -48,14 +45,9 @@ namespace UnityEngine
             _colors = new Dictionary<string, Color>(source._colors);
             _textures = new Dictionary<string, Texture>(source._textures);
         }
-        Material() { }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetColor(string name, Color value) { _colors[name] = value; }
-        public Color GetColor(string name) { Color c; return _colors.TryGetValue(name, out c) ? c : Color.white; }
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
-        public Texture GetTexture(string name) { Texture t; return _textures.TryGetValue(name, out t) ? t : null; }
         protected override Object CloneObject() { return new Material(this); }
     }
 
@@ -72,9 +64,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public int lightmapIndex = -1;
         public Vector4 lightmapScaleOffset = new Vector4(1, 1, 0, 0);
         public Material[] sharedMaterials = new Material[0];
@@ -90,59 +80,28 @@ namespace UnityEngine
             get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
             set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; }
         }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
-    public class MeshRenderer : Renderer
-    {
-        public override Bounds bounds
-        {
-            get
-            {
-                MeshFilter mf = GetComponent<MeshFilter>();
-                Bounds b = mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : new Bounds();
-                return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, transform.lossyScale));
-            }
-        }
-    }
+    public class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh;
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
-    public class TrailRenderer : Renderer
-    {
-        public float time = 5f;
-        public bool emitting = true;
-        public void Clear() { }
-    }
+    public class TrailRenderer : Renderer { }
 
     public class ParticleSystemRenderer : Renderer { }
 
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public int cullingMask = -1;
-        public int depth;
         public RenderTexture targetTexture;
-        public static Camera main { get { return Engine.Find("Main Camera") == null ? null : Engine.Find("Main Camera").GetComponent<Camera>(); } }
     }
-
-    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 
     public class Light : Behaviour
     {
-        public LightType type = LightType.Point;
         public Color color = Color.white;
-        public float intensity = 1f;
-        public float range = 10f;
     }
 
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+    public enum FogMode { ExponentialSquared = 3 }
 
     public static class RenderSettings
     {
@@ -172,18 +131,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
-    public enum DefaultReflectionMode { Skybox = 0, Custom = 1 }
+    public enum AmbientMode { }
+    public enum DefaultReflectionMode { }
 
-    public struct SphericalHarmonicsL2
-    {
-        public float this[int rgb, int coefficient]
-        {
-            get { return _c == null ? 0 : _c[rgb * 9 + coefficient]; }
-            set { if (_c == null) _c = new float[27]; _c[rgb * 9 + coefficient] = value; }
-        }
-        float[] _c;
-    }
+    public struct SphericalHarmonicsL2 { }
 }
 
 namespace UnityEngine
