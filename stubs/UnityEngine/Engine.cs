@@ -35,7 +35,7 @@ namespace UnityEngine
             {
                 if (e.Due > Time.time || !_invokes.Contains(e)) continue;
                 if (e.Owner.destroyed) { _invokes.Remove(e); continue; }
-                if (e.Rate < 0) _invokes.Remove(e); else e.Due += e.Rate;
+                e.Due += e.Rate;
                 if (Live(e.Owner)) Call(e.Owner, e.Method);
             }
             RunCoroutines(false);
