@@ -300,7 +300,6 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine co = new Coroutine { routine = routine, owner = owner };
-            co.wait = null;
             Advance(co);
             if (!co.done) _coroutines.Add(co);
             return co;
