@@ -62,9 +62,9 @@ public class Script
             byte[] bytes = null;
 
             string scriptNameTemp = scriptName.Trim();
-            // Throws if the name is shorter than four characters. The name is not trimmed here, so
-            // trailing spaces leave the extension in place and the lookup misses.
-            string extName = scriptName.Substring(scriptName.Length - 4).ToLower();
+            // The name is not trimmed here, so trailing spaces leave the extension in place and the
+            // lookup misses.
+            string extName = scriptName.Substring(System.Math.Max(0, scriptName.Length - 4)).ToLower();
             if (extName.EndsWith(".lua") || extName.EndsWith(".csv"))
             {
                 scriptNameTemp = scriptName.Substring(0, scriptName.Length - 4);

@@ -92,7 +92,7 @@ public class LuaScript : Script
         string name = L.ToString(1, false);
         byte[] bytes = null;
         try { bytes = ReadScriptFile(name.Replace('.', '/')); } catch (Exception) { }
-        if (bytes == null)
+        if (bytes == null || bytes.Length == 0)
             L.PushString("\n\tno script '" + name + "'");
         else
             L.LoadBuffer(bytes, "@" + name);

@@ -18,6 +18,7 @@ mgr:Continue()
 mgr:Pause()
 mgr:Update()
 print('npc', mgr.SpawnDistance, mgr.PoolCars)
+print('missing', (pcall(require, 'no.such')))
 require 'game.loop'";
 
     // The per-frame part, in a second script that main requires.
@@ -64,6 +65,7 @@ end";
         Assert.True(Engine.RunUntil(() => World.Logs.Contains("npc\t120.0\t10"), 30));
         int mainFrame = Time.frameCount;
         Assert.Contains("car\tlua-car\ttrue", World.Logs);
+        Assert.Contains("missing\tfalse", World.Logs);
         Assert.Equal(120f, NPCCarManager.Instance.SpawnDistance);
 
         GameCar player = null, car = null;

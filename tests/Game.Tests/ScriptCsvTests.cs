@@ -31,10 +31,10 @@ public class ScriptCsvTests
     /// <summary>Notes what the preload holds when Init calls back.</summary>
     class PreloadScript : Script
     {
-        public byte[] Login, Table, Readme;
+        public byte[] Login, Table, Readme, Hud;
         public override void Init(Action onCompleted)
         {
-            base.Init(() => { Login = ReadScriptFile("ui/login"); Table = ReadScriptFile("table/cars.csv"); Readme = ReadScriptFile("readme.txt"); onCompleted(); });
+            base.Init(() => { Login = ReadScriptFile("ui/login"); Table = ReadScriptFile("table/cars.csv"); Readme = ReadScriptFile("readme.txt"); Hud = ReadScriptFile("hud"); onCompleted(); });
         }
     }
 
@@ -46,6 +46,7 @@ public class ScriptCsvTests
         Script("ui/login.lua", "login()");
         Script("table/cars.csv", "id");
         Script("readme.txt", "x");
+        Script("hud.lua", "hud()");
         PreloadScript script = new PreloadScript();
         World.StartApp(script);
         Assert.True(Engine.RunUntil(() => script.Login != null, 30));
@@ -53,6 +54,7 @@ public class ScriptCsvTests
         Assert.Equal("login()", Encoding.UTF8.GetString(script.Login));
         Assert.Equal("id", Encoding.UTF8.GetString(script.Table));
         Assert.Null(script.Readme);
+        Assert.Equal("hud()", Encoding.UTF8.GetString(script.Hud));
     }
 
     [Fact]
