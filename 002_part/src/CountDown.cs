@@ -64,7 +64,7 @@ class CountDown:ICountDown
 
         if (!IsOver)
         {
-            Timer = (StartTime - NowTime).Add(new System.TimeSpan(0, 0, (int)Duration));
+            Timer = (StartTime - NowTime).Add(TimeSpan.FromSeconds(Duration));
             if (Timer.TotalSeconds <= 0)
             {
                 // Set before the handler so that it fires only once.

@@ -10,7 +10,7 @@ public class TimerTests
     {
         World.New();
         int fired = 0, frames = 0;
-        CountDown cd = new CountDown { StartTime = DateTime.Now, Duration = 1 };
+        CountDown cd = new CountDown { StartTime = DateTime.Now, Duration = 1.5 };
         cd.TimeIsUpHander = () => fired++;
         cd.Init();
         for (; frames < 60 && fired == 0; frames++) { Engine.Frame(); cd.Update(); }
@@ -18,7 +18,7 @@ public class TimerTests
 
         Assert.Equal(1, fired);
         Assert.True(cd.IsOver);
-        Assert.InRange(frames, 29, 31);
+        Assert.InRange(frames, 44, 46);
     }
 
     [Fact]
