@@ -130,7 +130,7 @@ public class ObjectEventListener : EventTrigger
         if (LateUpdateEventHander != null) LateUpdateEventHander();
     }
 
-    protected virtual void AnimatorMove()
+    protected virtual void OnAnimatorMove()
     {
         if (AnimatorMoveEventHander != null) AnimatorMoveEventHander();
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity player's frame loop (not Unity's code). The host calls Engine.Frame()
-// once per frame: pending Start, Update, InvokeRepeating timers, coroutines, LateUpdate,
+// once per frame: pending Start, Update, InvokeRepeating timers, coroutines, OnAnimatorMove (on
+// objects with an Animator), LateUpdate,
 // end-of-frame coroutines, then the frame's Destroy calls. Time is simulated with a fixed Step.
 // An exception thrown from a message is logged, as Unity does, and the frame goes on.
 using System;
@@ -39,6 +40,7 @@ namespace UnityEngine
                 if (Live(e.Owner)) Call(e.Owner, e.Method);
             }
             RunCoroutines(false);
+            foreach (Behaviour b in live) if (Live(b) && b.GetComponent<Animator>() != null) Call(b, "OnAnimatorMove");
             foreach (Behaviour b in live) if (Live(b)) Call(b, "LateUpdate");
             RunCoroutines(true);
             foreach (KeyValuePair<Object, float> d in _destroyQueue.ToArray())

@@ -42,6 +42,8 @@ public class StateEventRenderTests
         ObjectEventListener.Get(button).SubmitHander += e => got.Add("submit");
         ObjectEventListener.Get(button).MoveHander += e => got.Add("move " + e.moveDir);
         ObjectEventListener.Get(button).StartEventHander += () => got.Add("start");
+        ObjectEventListener.Get(button).AnimatorMoveEventHander += () => got.Add("animator move");
+        button.AddComponent<Animator>();
         Assert.Single(button.GetComponents<ObjectEventListener>());
 
         World.Frames(1);
@@ -51,7 +53,7 @@ public class StateEventRenderTests
         trigger.OnMove(new AxisEventData(null) { moveDir = MoveDirection.Up });
         trigger.OnDrag(new PointerEventData(null));
 
-        Assert.Equal(new[] { "start", "click 2", "submit", "move Up" }, got);
+        Assert.Equal(new[] { "start", "animator move", "click 2", "submit", "move Up" }, got);
     }
 
     [Fact]
