@@ -331,8 +331,8 @@ public class AreaManager
                     _loadedScenes.Remove(removeSceneList[i]);
                 }
 
-                // Rows are not wrapped here as they are in AddBlock, so nothing is loaded once
-                // index passes the end of the list.
+                // The row wraps as in AddBlock, so a looping track loads its scenes again.
+                index %= _sceneBlockCfgRowCount;
                 if (index < _sceneBlockCfg.Count)
                 {
                     string scene = _sceneBlockCfg[index];

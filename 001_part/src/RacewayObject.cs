@@ -355,7 +355,7 @@ public class RacewayObject : MonoBehaviour
     /// <param name="name"></param>
     public void RemoveMarkPoint(string name)
     {
-        for (int i = 0; i < _markPointsRoot.childCount; i++)
+        for (int i = _markPointsRoot.childCount - 1; i >= 0; i--)
         {
             Transform child = _markPointsRoot.GetChild(i);
             // Only children with exactly this name are removed, from both the list and the scene.

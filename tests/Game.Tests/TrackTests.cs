@@ -39,11 +39,13 @@ public class TrackTests
 
         raceway.AddMarkPoint(80, "Finish");
         raceway.AddMarkPoint(30, "Start");
+        raceway.AddMarkPoint(40, "Start");
         raceway.AddMarkPoint(120, "Beyond");
-        Assert.Equal(new[] { "Start", "Finish" }, raceway.MarkPoints.ConvertAll(m => m.Name));
+        Assert.Equal(new[] { "Start", "Start", "Finish" }, raceway.MarkPoints.ConvertAll(m => m.Name));
         Near(new Vector3(0, 0, 80), raceway.GetMarkPoint("Fin").transform.position);
         raceway.RemoveMarkPoint("Start");
         Assert.Null(raceway.GetMarkPoint("Start"));
+        Assert.Equal(new[] { "Finish" }, raceway.MarkPoints.ConvertAll(m => m.Name));
 
         BezierCurveObject curve = raceway.Lanes[1].BezierCurveObj;
         curve.AddACPoint(20);
@@ -180,6 +182,14 @@ public class TrackTests
         areas.UpdateSceneSetting(null, block);
         Assert.Equal(Color.red, RenderSettings.fogColor);
         Assert.Equal("B01_Road", updated);
+
+        // The rows wrap: the track loops back to A01_Road, unloaded above, which loads again.
+        for (int i = 0; i < 4; i++)
+        {
+            areas.OnOutOfRaceway(AreaManager.PlayerCarGUID, areas.UsingBlocks[1].RacewayObj);
+            World.Frames(3);
+        }
+        Assert.Equal("A01_Road", areas.UsingBlocks[2].ParentSceneSetting.name);
     }
 
     [Fact]
