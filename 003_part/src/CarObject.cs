@@ -109,6 +109,9 @@ public class CarObject : MonoBehaviour
         DoorMeshRenderObj = DataObj.Find("Door");
         SteerMeshRenderObj = DataObj.Find("Steering");
         _topMeshRenderObj = DataObj.Find("Top");
+        // Car.FxChangeCarUpdate hid the chassis and the wheels before the swap; the new body is in.
+        _chassisMesh.gameObject.SetActive(true);
+        _wheelMeshs.gameObject.SetActive(true);
         UpdateBody();
     }
     

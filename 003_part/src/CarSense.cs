@@ -248,6 +248,7 @@ public class CarSense
             // 过滤当前自身以及区域地板
             if ((hitList[i].transform.gameObject.layer == LayerMask.NameToLayer("Car") || hitList[i].transform.gameObject.layer == LayerMask.NameToLayer("NpcCar")) &&
                 hitList[i].transform.name == _car.GUID ||
+                hitList[i].collider == _car.ThisCollider ||
                 hitList[i].transform.name == "GR_Area_Col")
                 continue;
 

@@ -100,6 +100,7 @@ public class CarTests
         Assert.False(root.Find("BodyMesh/WheelMeshs").gameObject.activeSelf);
         Assert.True(Engine.RunUntil(() => changed, 30));
         Assert.Equal("Car_B", car.CarObj.DataObj.name);
+        Assert.True(root.Find("BodyMesh/ChassisMesh").gameObject.activeSelf && root.Find("BodyMesh/WheelMeshs").gameObject.activeSelf);
         World.Frames(1);
         Assert.Null(root.Find("BodyMesh/ChassisMesh/Car_A"));
         Assert.All(car.CarObj.WheelObjs, w => Assert.Equal(1, w.childCount));

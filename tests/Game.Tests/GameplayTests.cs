@@ -183,6 +183,10 @@ public class GameplayTests
         Assert.Equal(1, player.CStatus.CrashCars);
         Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
         Assert.Equal("CarRunState", player.StateMgr.CurStateId);
+        // The same car can be hit again (the player's own body does not fill the sensor's history).
+        Key(KeyCode.D, 0);
+        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no second hit");
+        Assert.Equal(2, player.CStatus.CrashCars);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
