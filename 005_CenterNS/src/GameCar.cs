@@ -295,6 +295,7 @@ public class GameCar : Car
         StateMgr.AddState("CarChangeLaneState", new CarChangeLaneState(this));
         StateMgr.AddState("CarDriftState", new CarDriftState(this));
         StateMgr.AddState("CarRebirthState", new CarRebirthState(this));
+        StateMgr.AddState("CarGoToHitPointState", new CarGoToHitPointState(this));
         StateMgr.ChangeState("CarRunState");
 
         // Only racers get NOS and a car skill. For traffic cars CurNOS stays null, and code that

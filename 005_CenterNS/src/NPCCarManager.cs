@@ -324,6 +324,10 @@ public class NPCCarManager
     public void OnCarOver(GameCar car)
     {
         RemoveCar(car);
+        _createdCars.Remove(car);
+        _reverseCreatedCars.Remove(car);
+        _createdExtCars.Remove(car);
+        _reverseCreatedExtCars.Remove(car);
     }
 
     /// <summary>
@@ -422,12 +426,16 @@ public class NPCCarManager
     public void Update()
     {
         // TaskMgr is updated even while paused, so queued car creation keeps running. Spawning,
-        // recycling and hints run only while started.
+        // recycling and hints run only while started; a pending one-way/two-way switch spawns by
+        // itself.
         TaskMgr.Update();
 
         if (_start)
         {
-            Update_SpawnNewNPC();
+            if (_inSwitchWay)
+                Update_SwitchOneTwoWay();
+            else
+                Update_SpawnNewNPC();
 
             Update_RecycleNPC();
 

@@ -49,6 +49,15 @@ public class GameplayTests
         Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId == "CarRunState", 100));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(3, player.CStatus.Life);
+
+        // Sent to its lane's hit point, the car goes there, respawns and runs on.
+        RacewayObject raceway = player.Info.Status.CurRacewayObj;
+        Transform hitPoints = Utility.Instance.CreateGameObject(raceway.transform, "HitPoints").transform;
+        for (int i = 0; i < 4; i++) Utility.Instance.CreateGameObject(hitPoints, "HitPoint" + i).transform.position = Vector3.forward * 5;
+        raceway.Init();
+        player.StateMgr.ChangeState(CarGoToHitPointState.ID);
+        Assert.Equal(CarGoToHitPointState.ID, player.StateMgr.CurStateId);
+        Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId == "CarRunState", 40));
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
@@ -122,9 +131,19 @@ public class GameplayTests
         Assert.False(first.IsStart);
         Assert.True(first.CarObj.CarRootObj.position.x > 10000);
 
-        GameCar over = Started(player).Find(c => !c.Info.Status.Reverse);
+        GameCar over = Started(player).FindLast(c => c.Info.Status.Reverse);
         npcs.OnCarOver(over);
         Assert.False(over.IsStart);
+        // Off the road lists, the car over no longer holds back the next oncoming car.
+        Assert.True(Engine.RunUntil(() => Started(player).Exists(c => c.Info.Status.Reverse && player.RequestDistance(c) > 150 && player.RequestDistance(c) < 300), 90));
+
+        // Going one-way recycles the oncoming cars more than 50 ahead at once.
+        NPCCarSpawnSetting oneWay = new NPCCarSpawnSetting();
+        oneWay.Clone(npcs.SpawnSetting);
+        oneWay.OneWay = true;
+        npcs.UpdateSetting(oneWay);
+        World.Frames(1);
+        Assert.Empty(Started(player).FindAll(c => c.Info.Status.Reverse && player.RequestDistance(c) > 50));
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
