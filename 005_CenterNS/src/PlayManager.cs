@@ -327,6 +327,7 @@ public class PlayManager
 		_playerCar = null;
 		_matchCar = null;
 		_start = false;
+		TerminalPointPassID = -1;
 		_playerLastPassPointMileage = 0f;
 		_matchLastPassPointMileage = 0f;
 		_matchArriveTerminalPoint = false;
@@ -476,9 +477,11 @@ public class PlayManager
 							{
 								AddTask(PlayTaskType.Win);
 							}
-							_start = false;
 						}
 					}
+					// The race clock stops at the terminal also when CanAddTaskWin is off.
+					if (ModeInfo.HasTerminal)
+						_start = false;
 
 					break;
 				}

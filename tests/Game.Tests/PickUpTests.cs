@@ -100,5 +100,18 @@ public class PickUpTests
         Assert.True(completed);
         Assert.True(bonus);
         Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, results);
+
+        // At the finish line the career queues the Win and the race clock stops: no time-out follows.
+        CareerManager.Instance.UnInit();
+        player = RaceTests.Race(PlayManager.PlayMode.Countdown_NoCheck_Terminal, 15, RaceTests.Points());
+        results.Clear();
+        PlayManager.Instance.PlayResultHander = t => results.Add(t);
+        CareerManager.Instance.Init(2, mission, player);
+        CareerManager.Instance.Start();
+        RaceTests.Course(player);
+        Assert.True(Engine.RunUntil(() => results.Count > 0, 900), "the terminal gate was never passed");
+        World.Frames(900);
+        Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, results);
+        Assert.False(PlayManager.Instance.HasFailed);
     }
 }

@@ -10,7 +10,7 @@ public class RaceTests
     static List<PlayManager.PlayTaskType> _failed = new List<PlayManager.PlayTaskType>();
 
     /// <summary>Gaps 120 m apart from the start: a checkpoint gate, then the terminal gate.</summary>
-    static List<PassPointInfo> Points()
+    internal static List<PassPointInfo> Points()
     {
         return new List<PassPointInfo> {
             new PassPointInfo { ID = 0, Type = PassPointInfo.PointType.Null, Mileage = 120, CountDownRadio = 1 },
@@ -50,13 +50,19 @@ public class RaceTests
         }
     }
 
+    /// <summary>The race's gates from Points() placed ahead of the player, as the race start does.</summary>
+    internal static void Course(GameCar player)
+    {
+        typeof(AreaManager).GetField("_passPointInfoList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AreaManager.Instance, Points());
+        AreaManager.Instance.StartPass(player.Info.Status.CurRacewayObj, player.Info.Status.CurRacewayMileage);
+        Gates("PassPoint_Col");
+    }
+
     [Fact]
     public void TheRaceCountsDownInRealTimeAddsCheckpointTimeAndEndsAtTheTerminalGate()
     {
         GameCar player = Race(PlayManager.PlayMode.Countdown_Check_Terminal, 20, Points());
-        typeof(AreaManager).GetField("_passPointInfoList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AreaManager.Instance, Points());
-        AreaManager.Instance.StartPass(player.Info.Status.CurRacewayObj, player.Info.Status.CurRacewayMileage);
-        Gates("PassPoint_Col");
+        Course(player);
         Assert.Equal(20f, player.CStatus.CountdownTime);
         World.Frames(30);
         Assert.Equal(19f, player.CStatus.CountdownTime, 1);
@@ -69,6 +75,10 @@ public class RaceTests
         Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, _settled);
         Assert.Equal(2, player.CStatus.PassCount);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+
+        // A later terminal mode whose list has no terminal row is reported.
+        PlayManager.Instance.Init(PlayManager.PlayMode.NoCountdown_NoCheck_Terminal, 20, new List<PassPointInfo> { new PassPointInfo() }, player, null);
+        Assert.Contains("Error: [PlayManager.Init] (Terminal)Mode but there is no TerminalPoint", World.Logs);
     }
 
     [Fact]
