@@ -42,7 +42,8 @@ public class Skill {
 
     public virtual void StopPlay() {
         PlayDeltaTime = 0;
-        IsOn = false;
+        if (IsOn)
+            OnPlayEnd();
     }
 
     public virtual void Update() {

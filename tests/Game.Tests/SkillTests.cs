@@ -84,6 +84,14 @@ public class SkillTests
         Trigger(player, Skill03.ID);
         Assert.True(s1.IsPlaying);
         Assert.True(s3.IsPlaying);
+
+        // Stopped early, a skill ends as its run does.
+        player.SkillMgr.StopSkill(Skill01.ID);
+        player.SkillMgr.StopSkill(Skill03.ID);
+        Assert.False(s1.IsOn || s3.IsOn);
+        Assert.Equal(0f, player.Info.Status.AttrBuff.HandlingAddtion);
+        Assert.False(player.Info.Status.AttrBuff.IgnoreCol);
+        Assert.Equal("Door", player.CarObj.DataObj.Find("Door").GetComponent<MeshRenderer>().material.name);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception") || l.Contains("not find")));
     }
 }
