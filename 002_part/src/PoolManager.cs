@@ -30,6 +30,9 @@ public static class PoolManager
                     GameObject go = GameObject.Instantiate(template) as GameObject;
                     go.name = template.name;
                     go.SetActive(false);
+                    FxObj fx = go.GetComponent<FxObj>();
+                    if (fx != null)
+                        fx.PoolName = dataName;
                     _pools[dataName].Add(go);
                 }
             }

@@ -4,7 +4,8 @@ using Xunit;
 
 public class PickUpTests
 {
-    /// <summary>The coin prefab (a car root whose first child is "Coin", its data prebuilt) and the player's coin-star effect pool.</summary>
+    /// <summary>The coin prefab (a car root whose first child is "Coin", its data prebuilt) and the player's coin-star effect pool
+    /// (one effect, so a coin after the first needs it back in the pool).</summary>
     static GameCar Track()
     {
         RaceFixture.Track();
@@ -13,7 +14,7 @@ public class PickUpTests
         World.Bundle("effect/fx_coinstar", "asset FX_CoinStar GameObject", ". 0,0,0 FxObj ParticleSystem");
         GameCar player = RaceFixture.Player();
         player.Info.Setting.FX.CoinStar = "FX_CoinStar";
-        PoolManager.CreatePool("Effect/FX_CoinStar", 5, () => { });
+        PoolManager.CreatePool("Effect/FX_CoinStar", 1, () => { });
         return player;
     }
 
