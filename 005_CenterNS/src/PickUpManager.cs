@@ -97,6 +97,7 @@ public class PickUpManager
         }
         _createdPickUps.Clear();
         CacheCoins.Clear();
+        _playerCar = null;
         IsInit = false;
     }
 

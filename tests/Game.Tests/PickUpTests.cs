@@ -47,6 +47,14 @@ public class PickUpTests
         Assert.Equal(picked, player.CStatus.Pickups);
         Assert.Equal(10, PickUpManager.Instance.CacheCoins.Count + PickUpManager.Instance._createdPickUps.Count);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+
+        // After Reset and Init nothing is put down before the next Start.
+        ready = false;
+        PickUpManager.Instance.Reset();
+        PickUpManager.Instance.Init(() => ready = true);
+        Assert.True(Engine.RunUntil(() => ready, 300), "the coin pool never filled");
+        World.Frames(300);
+        Assert.Empty(PickUpManager.Instance._createdPickUps);
     }
 
     [Fact]
