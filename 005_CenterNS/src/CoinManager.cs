@@ -148,12 +148,12 @@ class CreateCoinTask : Task
         base.Start();
         _isCompleted = false;
 
-        GameObject coin = PoolManager.GetObjectFromPool(CoinManager.Instance.DataName);
-        // The coin is set on its lane point under the raceway, so it moves with the track; an empty
-        // pool skips this coin and the queue goes on.
+        SamplePoint point = _curRacewayObj.GetPoint(_laneIndex, _curRacewayMileage);
+        GameObject coin = point == null ? null : PoolManager.GetObjectFromPool(CoinManager.Instance.DataName);
+        // The coin is set on its lane point under the raceway, so it moves with the track; a point
+        // past the raceway's end or an empty pool skips this coin and the queue goes on.
         if (coin != null)
         {
-            SamplePoint point = _curRacewayObj.GetPoint(_laneIndex, _curRacewayMileage);
             coin.transform.parent = _curRacewayObj.transform;
             coin.transform.position = point.Position;
             coin.transform.rotation = point.Rotation;

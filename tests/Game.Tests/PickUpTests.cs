@@ -76,6 +76,13 @@ public class PickUpTests
             Assert.InRange(coin.transform.position.z, 20, 200);
             Assert.Equal(3f, coin.transform.position.x, 2);
         }
+
+        // Near the end of a raceway, points past the end of the next one are skipped; coins go on
+        // to the third raceway once the player moves up.
+        RacewayObject third = player.Info.Status.CurRacewayObj.NextRacewayObject.NextRacewayObject;
+        World.Frames(300);
+        Assert.Contains(CoinManager.Instance._createdCoins, c => c.transform.parent == third.transform);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
     [Fact]
