@@ -257,6 +257,7 @@ public class CSCompeteManager
 						_competes.RemoveAt(j);
 				}
 			}
+			_waitForRemove.Clear();
 		}
 	}
 }

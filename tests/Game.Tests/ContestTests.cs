@@ -41,6 +41,11 @@ public class ContestTests
         Assert.Null(CSCompeteManager.Instance.Get(1));
         Assert.Null(CSCompeteManager.Instance.Get(2));
         Assert.Null(GameCarManager.Instance.GetCar(fast.GUID));
+
+        // A later contest may take an id used before.
+        CSCompeteManager.Instance.Add(new CSCompeteAI1(1, CSCompeteManager.CSCompeteType.AI1, Match(GameCar.ControllerType.AI1, 0, 5, 40), 0, 10, 30));
+        World.Frames(1);
+        Assert.NotNull(CSCompeteManager.Instance.Get(1));
     }
 
     [Fact]
