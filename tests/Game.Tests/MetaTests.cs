@@ -82,6 +82,9 @@ public class MetaTests
         user.CompleteTutorial(3);
         user.CompleteTutorial(3);
         user.CareerDatas[0].IsMissionCompleted = true;
+        MissionData mission = new MissionData { Date = "2020-05-01" };
+        mission.MissionID[4] = 2;
+        user.Offline.MissionData.Add(mission);
         user.Save();
 
         UserData back = new UserData();
@@ -93,6 +96,7 @@ public class MetaTests
         Assert.True(back.IsTutorialCompleted(3));
         Assert.Single(back.TutorialDatas);
         Assert.True(back.CareerDatas[0].IsMissionCompleted);
+        Assert.Equal(2, back.Offline.MissionData[0].MissionID[4]);
         Center.UnInit();
     }
 

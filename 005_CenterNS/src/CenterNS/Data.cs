@@ -33,7 +33,7 @@ namespace CenterNS {
         }
 
         /// <summary>
-        /// Copies settings only; MissionData and ChangedHander are left as they are.
+        /// Copies the settings and the mission data; ChangedHander is left as it is.
         /// </summary>
         public void Clone(OfflineData data) {
             this.SoundToggle = data.SoundToggle;
@@ -45,6 +45,11 @@ namespace CenterNS {
             this.Graphic = data.Graphic;
             this.Control = data.Control;
             this.Language = data.Language;
+
+            this.MissionData.Clear();
+            foreach (MissionData mission in data.MissionData) {
+                this.MissionData.Add(new MissionData(mission));
+            }
         }
     }
 
