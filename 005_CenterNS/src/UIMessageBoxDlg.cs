@@ -100,11 +100,12 @@ public class UIMessageBoxDlg
         Center.View.CommonPanel.HideAll();
         if (_onResponse != null)
         {
-            _ar.ResultCode = 0;
-            _onResponse(_ar);
-            // The callback is cleared after one call, so a second click without a new Show reports
-            // nothing.
+            // The callback is cleared before the call, so a second click without a new Show reports
+            // nothing and a box that the callback opens keeps its own callback.
+            System.Action<AsyncResult> onResponse = _onResponse;
             _onResponse = null;
+            _ar.ResultCode = 0;
+            onResponse(_ar);
         }
     }
 
@@ -115,9 +116,10 @@ public class UIMessageBoxDlg
         Center.View.CommonPanel.HideAll();
         if (_onResponse != null)
         {
-            _ar.ResultCode = 1;
-            _onResponse(_ar);
+            System.Action<AsyncResult> onResponse = _onResponse;
             _onResponse = null;
+            _ar.ResultCode = 1;
+            onResponse(_ar);
         }
     }
 
@@ -128,9 +130,10 @@ public class UIMessageBoxDlg
         Center.View.CommonPanel.HideAll();
         if (_onResponse != null)
         {
-            _ar.ResultCode = 0;
-            _onResponse(_ar);
+            System.Action<AsyncResult> onResponse = _onResponse;
             _onResponse = null;
+            _ar.ResultCode = 0;
+            onResponse(_ar);
         }
     }
 }

@@ -222,14 +222,16 @@ public class MetaTests
         root.Find("MessageBoxDlg/BT_Button1").GetComponent<Button>().onClick.Invoke();
         Assert.False(box.activeSelf || wait.activeSelf);
 
-        panel.ShowMessageBoxDlg_Done("Saved", "Your car is saved", "OK", answer, "saved");
+        // The callback opens the next box, which answers too.
+        panel.ShowMessageBoxDlg_Done("Saved", "Your car is saved", "OK", ar => { answer(ar); panel.ShowMessageBoxDlg_Done("Next", "Go on", "OK", answer, "next"); }, "saved");
         Assert.False(root.Find("MessageBoxDlg/BT_Button0").gameObject.activeSelf);
+        root.Find("MessageBoxDlg/BT_ButtonDone").GetComponent<Button>().onClick.Invoke();
         root.Find("MessageBoxDlg/BT_ButtonDone").GetComponent<Button>().onClick.Invoke();
         panel.ShowShopMessageBoxDlg_YesNo("Buy", "100 diamonds", "for 5000", "Buy", "Cancel", answer, "buy");
         Assert.Equal("for 5000", TextOf(root, "ShopMessageBoxDlg/TX_Status1"));
         root.Find("ShopMessageBoxDlg/BT_Button0").GetComponent<Button>().onClick.Invoke();
         Assert.False(box.activeSelf || shopBox.activeSelf);
-        Assert.Equal(new[] { "quit 1", "saved 0", "buy 0" }, answers);
+        Assert.Equal(new[] { "quit 1", "saved 0", "next 0", "buy 0" }, answers);
 
         Transform pvp = Build("GUIRoot/Canvas/UILoadingPVPGamePanel", "Progress/TX_Info:Text", "Base/TX_Player1:Text",
             "Base/TX_Player1/TX_CarName:Text", "Base/TX_Player2:Text", "Base/TX_Player2/TX_CarName:Text");
