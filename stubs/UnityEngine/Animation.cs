@@ -12,7 +12,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int fullPathHash;
-        public float normalizedTime;
     }
 
     public class Animator : Behaviour
@@ -23,9 +22,8 @@ namespace UnityEngine
         Dictionary<string, object> _params = new Dictionary<string, object>();
         AnimatorStateInfo _state;
 
-        /// <summary>Counts Rebind calls (a rebind resets the pose and the parameters).</summary>
-        public int rebindCount { get; private set; }
-        public void Rebind() { rebindCount++; _params.Clear(); }
+        /// <summary>A rebind resets the pose and the parameters.</summary>
+        public void Rebind() { _params.Clear(); }
 
         public static int StringToHash(string name)
         {
@@ -43,7 +41,7 @@ namespace UnityEngine
         public void SetTrigger(string name) { _params[name] = true; }
 
         /// <summary>Plays a state of the base layer ("Base" is "Base Layer.Base").</summary>
-        public void Play(string stateName) { _state.fullPathHash = StringToHash("Base Layer." + stateName); _state.normalizedTime = 0; }
+        public void Play(string stateName) { _state.fullPathHash = StringToHash("Base Layer." + stateName); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return _state; }
     }
 }

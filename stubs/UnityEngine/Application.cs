@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Application, Time, Debug, Input, Resources, attributes and the
+// Stand-in for UnityEngine's Application, Time, Debug, Resources, attributes and the
 // yield instructions (not Unity's code). The host sets persistentDataPath (and dataPath) before
 // it starts; Debug prints one line a call to the console.
 using System;

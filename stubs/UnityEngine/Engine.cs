@@ -1,7 +1,7 @@
 // Stand-in for the Unity player's frame loop (not Unity's code). The host calls Engine.Frame()
-// once per frame: pending Start, Update, InvokeRepeating timers, coroutines, OnAnimatorMove (on
-// objects with an Animator), LateUpdate,
-// end-of-frame coroutines, then the frame's Destroy calls. Time is simulated with a fixed Step.
+// once per frame: pending Start, Update, InvokeRepeating timers, coroutines (waiting on a WWW or
+// for the next frame), OnAnimatorMove (on objects with an Animator), LateUpdate, end-of-frame
+// coroutines, then the frame's Destroy calls. Time is simulated with a fixed Step.
 // An exception thrown from a message is logged, as Unity does, and the frame goes on.
 using System;
 using System.Collections;
@@ -149,9 +149,7 @@ namespace UnityEngine
             if (m == null) return;
             try
             {
-                object r = m.Invoke(c, args);
-                IEnumerator routine = r as IEnumerator;
-                if (routine != null && c is MonoBehaviour) StartCoroutine((MonoBehaviour)c, routine);
+                m.Invoke(c, args);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
@@ -239,7 +237,6 @@ namespace UnityEngine
             map[src] = dst;
             map[src.transform] = dst.transform;
             dst.layer = src.layer;
-            dst.tag = src.tag;
             if (!src.activeSelf) dst.SetActive(false);
             Transform st = src.transform, dt = dst.transform;
             if (parent != null) dt.SetParent(parent, false);
@@ -324,11 +321,7 @@ namespace UnityEngine
                 if (co.done || co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
                 object w = co.wait;
                 if ((w is WaitForEndOfFrame) != endOfFrame) continue;
-                bool ready = w is WWW ? ((WWW)w).isDone
-                    : w is AsyncOperation ? ((AsyncOperation)w).isDone
-                    : w is Coroutine ? ((Coroutine)w).done
-                    : true;
-                if (ready) Advance(co);
+                if (!(w is WWW) || ((WWW)w).isDone) Advance(co);
             }
             _coroutines.RemoveAll(co => co.done);
         }

@@ -47,7 +47,6 @@ namespace UnityEngine
         internal bool inScene;
         bool _activeSelf = true;
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool inScene)
@@ -204,7 +203,7 @@ namespace UnityEngine
         {
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 

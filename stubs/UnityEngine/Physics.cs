@@ -40,11 +40,9 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public Vector3 velocity;
-        public Vector3 angularVelocity;
-        /// <summary>No simulation: a force or torque only changes the held velocity (one fixed step).</summary>
-        public void AddForce(Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
-        public void AddTorque(Vector3 torque) { angularVelocity += torque * (Time.fixedDeltaTime / mass); }
+        /// <summary>No simulation: a force or torque has no effect.</summary>
+        public void AddForce(Vector3 force) { }
+        public void AddTorque(Vector3 torque) { }
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
     }

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.UI (not Unity's code): nothing is drawn; widgets hold their state,
-// and a Button's onClick runs its listeners when a host or test calls Invoke.
+// Stand-in for UnityEngine.UI and UnityEngine.Events' UnityAction and UnityEvent (not Unity's
+// code): nothing is drawn; widgets hold their state, and a Button's onClick runs its listeners
+// when a host or test calls Invoke.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -25,9 +26,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic { }
 
-    public class Selectable : Behaviour { }
-
-    public class Button : Selectable
+    public class Button : Behaviour
     {
         public class ButtonClickedEvent : Events.UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();

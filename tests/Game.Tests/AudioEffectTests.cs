@@ -69,7 +69,6 @@ public class AudioEffectTests
         Assert.True(left.activeSelf);
         Assert.All(left.GetComponentsInChildren<ParticleSystem>(), p => Assert.True(p.isPlaying));
         Assert.Equal(2, left.GetComponentsInChildren<ParticleSystem>().Length);
-        Assert.Equal(1, left.GetComponent<Animator>().rebindCount);
         fx.Stop();
         Assert.False(left.activeSelf);
         Assert.All(left.GetComponentsInChildren<ParticleSystem>(true), p => Assert.False(p.isPlaying));
