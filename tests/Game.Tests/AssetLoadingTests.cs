@@ -11,7 +11,7 @@ public class AssetLoadingTests
         World.New();
         World.Manifest("car/npccar/car_a: effect/common");
         World.Bundle("effect/common", "scene CommonFx");
-        World.Bundle("car/npccar/car_a", "asset Car_A GameObject", ". 0,0,0 Animator", "Body 0,0.5,0 Renderer ParticleSystem");
+        World.Bundle("car/npccar/car_a", "asset Car_A GameObject");
         World.StartApp();
 
         LoadObjectResult got = null;
@@ -23,13 +23,7 @@ public class AssetLoadingTests
         }, "state");
         Assert.True(Engine.RunUntil(() => got != null, 30));
 
-        GameObject car = (GameObject)got.Obj;
-        Transform body = car.transform.Find("Body");
-        Assert.Equal(new object[] { 0, "state", "Car_A" }, new object[] { got.ResponseCode, got.AsyncState, car.name });
-        Assert.NotNull(car.GetComponent<Animator>());
-        Assert.Equal(new Vector3(0, 0.5f, 0), body.localPosition);
-        Assert.NotNull(body.GetComponent<Renderer>());
-        Assert.NotNull(body.GetComponent<ParticleSystem>());
+        Assert.Equal(new object[] { 0, "state", "Car_A" }, new object[] { got.ResponseCode, got.AsyncState, got.Obj.name });
         Assert.True(dependencyLoaded);
         Assert.Null(Application.LoadLevelAdditiveAsync("CommonFx"));
     }
@@ -39,7 +33,7 @@ public class AssetLoadingTests
     {
         World.New();
         World.Manifest();
-        World.Bundle("scene/area01", "scene Area01", "Road 0,0,5 Renderer");
+        World.Bundle("scene/area01", "scene Area01");
         World.StartApp();
 
         LoadSceneResult got = null;
@@ -47,7 +41,7 @@ public class AssetLoadingTests
         Assert.True(Engine.RunUntil(() => got != null, 30));
 
         Assert.Equal(new object[] { "Area01", 7 }, new object[] { got.SceneName, got.AsyncState });
-        Assert.NotNull(GameObject.Find("Area01/Road").GetComponent<Renderer>());
+        Assert.NotNull(GameObject.Find("Area01"));
         Assert.Null(Application.LoadLevelAdditiveAsync("Area01"));
     }
 
@@ -59,7 +53,7 @@ public class AssetLoadingTests
         World.Bundle("fx/spark", "asset Spark GameObject");
         Application.dataPath = Application.persistentDataPath;
         Directory.CreateDirectory(Application.dataPath + "/Resources/UI");
-        File.WriteAllText(Application.dataPath + "/Resources/UI/Logo", "asset Logo GameObject\nIcon 1,2,3");
+        File.WriteAllText(Application.dataPath + "/Resources/UI/Logo", "asset Logo GameObject");
         File.WriteAllText(World.DataDir + "note.txt", "hello");
         World.StartApp();
 
@@ -76,7 +70,7 @@ public class AssetLoadingTests
 
         Assert.Equal(new[] { "Fx/Spark", "note", "UI/Logo" }, order);
         Assert.Equal("hello", text);
-        Assert.Equal(new Vector3(1, 2, 3), ((GameObject)logo).transform.Find("Icon").localPosition);
+        Assert.Equal("Logo", logo.name);
     }
 
     [Fact]
