@@ -29,8 +29,8 @@ public class CSCompete
         // exists.
         PlayerCar = GameCarManager.Instance.GetCar(GameCarManager.PlayerCarGUID);
         MatchCar = matchCar;
-        // Speed contests subscribe to no raycast events, and Clearup unsubscribes under the same
-        // test so both stay paired.
+        // AI1 (distance) contests subscribe to no raycast events, and Clearup unsubscribes under the
+        // same test so both stay paired.
         if (CType != CSCompeteManager.CSCompeteType.AI1)
         {
             PlayerCar.EventListener.RaycastHitHander += OnPlayerRaycastHit;

@@ -29,12 +29,12 @@ public class ContestTests
     [Fact]
     public void ADistanceContestIsWonByPullingAheadAndLostByFallingBehind()
     {
-        GameCar player = Start();
+        Start();
         CSCompeteManager.Instance.Add(new CSCompeteAI1(1, CSCompeteManager.CSCompeteType.AI1, Match(GameCar.ControllerType.AI1, 0, 5, 40), 0, 10, 30));
         GameCar fast = Match(GameCar.ControllerType.AI1, 3, 5, 150);
         CSCompeteManager.Instance.Add(new CSCompeteAI1(2, CSCompeteManager.CSCompeteType.AI1, fast, 0, 10, 5));
 
-        Assert.True(Engine.RunUntil(() => _results.Count == 2, 600), "a distance contest never ended " + string.Join(",", _results) + " " + string.Join(",", _added) + " " + fast.IsStart + player.RequestDistance(fast.GUID));
+        Assert.True(Engine.RunUntil(() => _results.Count == 2, 600), "a distance contest never ended");
         Assert.Equal(new[] { 1, 2 }, _added.ToArray());
         Assert.True(_results[1]);
         Assert.False(_results[2]);

@@ -21,7 +21,6 @@ print('npc', mgr.SpawnDistance, mgr.PoolCars)
 print('missing', (pcall(require, 'no.such')))
 require 'game.loop'";
 
-    // The per-frame part, in a second script that main requires.
     // The per-frame part, in a second script that main requires; C# hands in PlayerCar and sprites.
     const string Loop = @"
 frames = 0

@@ -22,7 +22,7 @@ static class RaceFixture
     public static void Track()
     {
         World.New();
-        foreach (Type t in new[] { typeof(GameCarManager), typeof(NPCCarManager), typeof(AreaManager), typeof(RuleManager) })
+        foreach (Type t in new[] { typeof(GameCarManager), typeof(NPCCarManager), typeof(AreaManager), typeof(RuleManager), typeof(PlayManager) })
             t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         PlayerCar = null;
         World.Manifest();

@@ -135,8 +135,6 @@ public class RaceTests
         World.Frames(2);
         Assert.Equal("CarRunState", player.StateMgr.CurStateId);
         Assert.Equal(new[] { PlayManager.PlayTaskType.Crashed }, _failed);
-        PlayManager.Instance.IsFailedDlgShow = false;
-        World.Frames(2);
     }
 }
 
