@@ -10,8 +10,6 @@ static class Program
     static int Main(string[] args)
     {
         string dataPath = args.Length > 0 ? args[0] : "data";
-        if (!System.IO.Directory.Exists(dataPath))
-            dataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "../../../../data");
         Application.persistentDataPath = System.IO.Path.GetFullPath(dataPath);
         Console.WriteLine("GameApp starting, data at " + Application.persistentDataPath);
 
