@@ -462,9 +462,9 @@ public class PlayManager
 					if (PlayerCarArriveTerminalHander != null)
 						PlayerCarArriveTerminalHander();
 
-					if (CanAddTaskWin)
+					if (ModeInfo.HasTerminal)
 					{
-						if (ModeInfo.HasTerminal)
+						if (CanAddTaskWin)
 						{
 							// The result is Behind if the rival reached the terminal first,
 							// otherwise Win. It is only queued when CanAddTaskWin is set and the
@@ -478,10 +478,9 @@ public class PlayManager
 								AddTask(PlayTaskType.Win);
 							}
 						}
-					}
-					// The race clock stops at the terminal also when CanAddTaskWin is off.
-					if (ModeInfo.HasTerminal)
+						// The race clock stops at the terminal also when CanAddTaskWin is off.
 						_start = false;
+					}
 
 					break;
 				}
