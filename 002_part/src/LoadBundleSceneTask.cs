@@ -65,6 +65,8 @@ class LoadBundleSceneTask : Task
                 LoadWWWTask loadTask = new LoadWWWTask(dependBundles[i], url, delegate(LoadWWWResult lwr)
                 {
                     LoadBundleSceneTask task = (LoadBundleSceneTask)lwr.AsyncState;
+                    // A failed download has no Www; that dependency is skipped.
+                    if (lwr.Www == null) return;
                     byte[] loadData = lwr.Www.bytes;
                     CreateBundleTask createTask = new CreateBundleTask(lwr.Id, loadData, delegate(CreateBundleResult cbr)
                     {
@@ -87,6 +89,8 @@ class LoadBundleSceneTask : Task
         LoadWWWTask mainLoadTask = new LoadWWWTask(_assetName, mainBundleUrl, delegate(LoadWWWResult lwr)
          {
              LoadBundleSceneTask task = (LoadBundleSceneTask)lwr.AsyncState;
+             // A failed download has no Www: finish as for a missing main bundle.
+             if (lwr.Www == null) { task.OnMainBundleCreated(null); return; }
              byte[] loadData = lwr.Www.bytes;
              CreateBundleTask createTask = new CreateBundleTask(lwr.Id, loadData, delegate(CreateBundleResult cbr)
              {
@@ -164,8 +168,18 @@ class LoadBundleSceneTask : Task
         _mainBundle = ab;
         Request.Progress = 0.9f;
 
+        // Without a main bundle the job completes with ResponseCode 1 and no scene load.
+        if (_mainBundle == null)
+        {
+            Request.Progress = 1;
+            Request.IsDone = true;
+            _result.ResponseCode = 1;
+            if (_callback != null)
+                _callback(_result);
+            UnloadAllBunldes();
+        }
         //开始异步加载
-        if(_additive)
+        else if(_additive)
             _request = Application.LoadLevelAdditiveAsync(_assetName);
         else
             _request = Application.LoadLevelAsync(_assetName);

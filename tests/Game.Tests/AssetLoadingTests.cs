@@ -46,6 +46,26 @@ public class AssetLoadingTests
     }
 
     [Fact]
+    public void ASceneWhoseBundleFailsCallsBackWithCode1AndUnloadsItsDependency()
+    {
+        World.New();
+        World.Manifest("scene/area02: effect/common");
+        World.Bundle("effect/common", "scene CommonFx");
+        World.Bundle("scene/area03", "not a bundle");
+        World.Bundle("scene/area01", "scene Area01");
+        World.StartApp();
+
+        List<int> codes = new List<int>();
+        foreach (string area in new[] { "Area02", "Area03", "Area01" })
+            Root.Instance.AssetMgr.LoadSceneAsync("Scene/" + area, true, r => codes.Add(r.ResponseCode), null);
+        Assert.True(Engine.RunUntil(() => codes.Count == 3, 60));
+
+        Assert.Equal(new[] { 1, 1, 0 }, codes);
+        Assert.NotNull(GameObject.Find("Area01"));
+        Assert.Null(Application.LoadLevelAdditiveAsync("CommonFx"));
+    }
+
+    [Fact]
     public void WwwResourcesAndBundleJobsRunOneAtATimeInCallOrder()
     {
         World.New();
