@@ -76,6 +76,7 @@ public class TaskManager
                     _completedCount++;
                     //设置进度与完成状态
                     Request.Progress = _completedCount / _totalCount;
+                    Request.IsDone = _tasks.Count == 0;
                 }
                 else
                 {

@@ -94,6 +94,20 @@ public class AssetLoadingTests
     }
 
     [Fact]
+    public void ATaskListIsDoneOnceEveryQueuedTaskHasRun()
+    {
+        World.New();
+        TaskManager tasks = new TaskManager();
+        List<int> ran = new List<int>();
+        for (int i = 0; i < 2; i++) { int n = i; tasks.AddTask(new CallbackTask { CallbackHander = () => ran.Add(n) }); }
+        tasks.Start();
+        for (int i = 0; i < 10 && !tasks.Request.IsDone; i++) tasks.Update();
+
+        Assert.True(tasks.Request.IsDone);
+        Assert.Equal(new object[] { 1f, 0, 1 }, new object[] { tasks.Request.Progress, ran[0], ran[1] });
+    }
+
+    [Fact]
     public void StopAllTaskDropsTheQueueAndLaterJobsStillRun()
     {
         World.New();
