@@ -126,6 +126,8 @@ public class Script
                 // The Script is passed as state, so the delegate reaches this instance through the
                 // result.
                 Script self = lwr.AsyncState as Script;
+                // A failed download has no Www; that script is not preloaded.
+                if (lwr.Www == null) return;
 
                 byte[] encodeBytes = (byte[])lwr.Www.bytes.Clone();
                 byte[] decodeBytes = Utility.Instance.Decrypt(encodeBytes);

@@ -57,6 +57,31 @@ public class ScriptCsvTests
         Assert.Equal("hud()", Encoding.UTF8.GetString(script.Hud));
     }
 
+    /// <summary>Loses a script in a subfolder once the preload has started.</summary>
+    class LostScript : PreloadScript
+    {
+        public override void Init(Action onCompleted)
+        {
+            base.Init(onCompleted);
+            File.Delete(Utility.Instance.AppDataScriptPath + "ui/login.lua");
+        }
+    }
+
+    [Fact]
+    public void OnAndroidAScriptThatFailsToLoadIsLeftOutAndInitStillCallsBack()
+    {
+        World.New(RuntimePlatform.Android);
+        World.Manifest();
+        Script("hud.lua", "hud()");
+        Script("ui/login.lua", "login()");
+        LostScript script = new LostScript();
+        World.StartApp(script);
+        Assert.True(Engine.RunUntil(() => script.Hud != null, 30));
+
+        Assert.Null(script.Login);
+        Assert.DoesNotContain(World.Logs, l => l.StartsWith("Exception"));
+    }
+
     [Fact]
     public void ReadCsvParsesATableAndReadsBackWhatWriteCsvWrote()
     {
