@@ -52,6 +52,9 @@ public class Effect
             FxObjectDetails = new FxDetail[_dummyPoints.Count];
             for (int i = 0; i < _dummyPoints.Count; i++)
             {
+                // A missing point gets no instance, and its entries stay null.
+                if (_dummyPoints[i] == null)
+                    continue;
                 Transform existTf = _dummyPoints[i].Find(name);
                 if (existTf == null)
                 {

@@ -92,6 +92,8 @@ public class AudioEffectTests
         Assert.Same(car.transform.Find("L/FX_Fire").gameObject, fx.FxObjects[0]);
         Assert.Equal("FX_Fire", fx.FxObjects[1].name);
         Assert.Same(car.transform.Find("R"), fx.FxObjects[1].transform.parent);
+        Effect gap = new Effect("Effect/FX_Fire", new List<Transform> { null, car.transform.Find("L") }, 1f, r => { }, null);
+        Assert.Equal(new[] { null, fx.FxObjects[0] }, gap.FxObjects);
 
         Effect copies = new Effect(fx.FxObjects[0], Points(car, "R"), -1);
         Effect own = new Effect(fx.FxObjects[0], -1);
