@@ -22,9 +22,8 @@ public class AudioManager
 
     public void CreateListener(GameObject bindGo)
     {
-        // The listener always goes on DefaultBindGo; the argument is ignored, and a null default
-        // throws.
-        DefaultBindGo.AddComponent<AudioListener>();
+        // As for audio, a null object means DefaultBindGo.
+        (bindGo == null ? DefaultBindGo : bindGo).AddComponent<AudioListener>();
     }
 
     public Audio CreateAudio(string dataName, GameObject bindTo, System.Action<CreateAudioResult> callback, object state)

@@ -13,6 +13,9 @@ public class AudioEffectTests
         World.StartApp();
         GameObject car = new GameObject("Car");
         AudioManager mgr = new AudioManager(car);
+        GameObject camera = new GameObject("Camera");
+        mgr.CreateListener(camera);
+        Assert.Equal(new[] { true, false }, new[] { camera.GetComponent<AudioListener>() != null, car.GetComponent<AudioListener>() != null });
 
         CreateAudioResult got = null;
         Audio audio = mgr.CreateAudio("Audio/EngineL3", null, r => got = r, "engine");
@@ -29,6 +32,9 @@ public class AudioEffectTests
         World.Frames(1);
         Assert.True(audio.Source == null);
         Assert.Null(mgr.GetAudio("Audio/EngineL3"));
+
+        new AudioManager().CreateListener(car);
+        Assert.NotNull(car.GetComponent<AudioListener>());
     }
 
     static List<Transform> Points(GameObject car, params string[] names)
