@@ -36,7 +36,9 @@ public class AudioManager
         {
             GameObject bindGo = bindTo == null ? DefaultBindGo : bindTo;
             audio = new Audio(dataName, bindGo, callback, state);
-            _audios[dataName] = audio;
+            // Without an object to bind to the audio has no source, so it is not kept.
+            if (bindGo != null)
+                _audios[dataName] = audio;
         }
 
         return audio;
