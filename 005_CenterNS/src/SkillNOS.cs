@@ -201,7 +201,8 @@ public class SkillNOS : Skill {
         _car.Info.Status.AttrBuff.AccelerationAddtion = 0f;
         _car.Info.Status.AttrBuff.SpeedMaxAddtion = 0f;
 
-        _car._fxVentNOS.Stop();
+        if (_car._fxVentNOS != null)
+            _car._fxVentNOS.Stop();
         if (_nosLightGb != null)
             _nosLightGb.SetActive(false);
 

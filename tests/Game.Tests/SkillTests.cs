@@ -94,4 +94,18 @@ public class SkillTests
         Assert.Equal("Door", player.CarObj.DataObj.Find("Door").GetComponent<MeshRenderer>().material.name);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception") || l.Contains("not find")));
     }
+
+    [Fact]
+    public void AResetBeforeTheNOSEffectHasLoadedCompletes()
+    {
+        RaceFixture.Track();
+        bool created = false;
+        GameCarManager.Instance.CreateCar(GameCarManager.PlayerCarGUID, RaceFixture.Setting("Car/Car_A", "Car"), GameCar.ControllerType.User, false,
+            GameObject.Find("GameApp/DP_Area").transform, Vector3.zero, Vector3.forward, ar => created = true);
+        Assert.True(Engine.RunUntil(() => created, 100));
+        GameCar car = GameCarManager.Instance.GetCar(GameCarManager.PlayerCarGUID);
+        car.CStatus.Overtakes = 3;
+        car.Reset();
+        Assert.Equal(0, car.CStatus.Overtakes);
+    }
 }
