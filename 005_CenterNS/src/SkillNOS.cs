@@ -210,6 +210,7 @@ public class SkillNOS : Skill {
 
         _car.EventListener.OnNOSExit(_car.CurrentNOSLevel);//event listener
 
+        IsPlaying = false;
         // Spending the boost drains the whole charge; it refills from zero in Update.
         PlayDeltaTime = 0f;
         _nosCD = NOSCD;
