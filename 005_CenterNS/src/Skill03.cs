@@ -68,11 +68,13 @@ public class Skill03 : Skill {
 
             _fxSkill.Play();
 
-            // Body, door and steering renderers must already be cached by OnChangeBodyCompleted;
-            // this line fails if the effect has not loaded yet.
+            // The body renderer must already be cached by OnChangeBodyCompleted; this line fails
+            // if the effect has not loaded yet. A car without a door or steering skips those.
             _carBodyRenderer.materials = _carBodyMatInfo.ReplaceMats;
-            _carDoorRenderer.materials = _carDoorReplaceMats;
-            _carSteerRenderer.materials = _carSteerReplaceMats;
+            if (_carDoorRenderer != null)
+                _carDoorRenderer.materials = _carDoorReplaceMats;
+            if (_carSteerRenderer != null)
+                _carSteerRenderer.materials = _carSteerReplaceMats;
 
             // Wheels may not exist when the body is cached, so they are looked up again on use.
             if (_carWheelRenderers == null || _carWheelRenderers[0] == null)
@@ -110,8 +112,10 @@ public class Skill03 : Skill {
         _fxSkill.Stop();
 
         _carBodyRenderer.materials = _carBodyMatInfo.OriginalMats;
-        _carDoorRenderer.materials = _carDoorMats;
-        _carSteerRenderer.materials = _carSteerMats;
+        if (_carDoorRenderer != null)
+            _carDoorRenderer.materials = _carDoorMats;
+        if (_carSteerRenderer != null)
+            _carSteerRenderer.materials = _carSteerMats;
 
         if (_carWheelRenderers == null || _carWheelRenderers[0] == null)
             InitWheelMatInfo();
@@ -188,9 +192,9 @@ public class Skill03 : Skill {
     }
 
     private void InitChaMatInfo() {
-        // Only the first child of each seat point is treated as the character; an empty seat
-        // leaves its cache as it was.
-        if (_car.CarObj.Dp_Seat_FL.childCount != 0) {
+        // Only the first child of each seat point is treated as the character; an empty or missing
+        // seat leaves its cache as it was.
+        if (_car.CarObj.Dp_Seat_FL != null && _car.CarObj.Dp_Seat_FL.childCount != 0) {
             _cha_Seat_FL_Renderers = _car.CarObj.Dp_Seat_FL.GetChild(0).GetComponentsInChildren<SkinnedMeshRenderer>();
             if (_cha_Seat_FL_Renderers != null) {
                 // MatInfo is used as a value type here: elements are written in place through the
@@ -205,7 +209,7 @@ public class Skill03 : Skill {
             }
         }
 
-        if (_car.CarObj.Dp_Seat_FR.childCount != 0) {
+        if (_car.CarObj.Dp_Seat_FR != null && _car.CarObj.Dp_Seat_FR.childCount != 0) {
             _cha_Seat_FR_Renderers = _car.CarObj.Dp_Seat_FR.GetChild(0).GetComponentsInChildren<SkinnedMeshRenderer>();
             if (_cha_Seat_FR_Renderers != null) {
                 _cha_Seat_FR_MatInfos = new MatInfo[_cha_Seat_FR_Renderers.Length];

@@ -4,11 +4,12 @@ using Xunit;
 
 public class SkillTests
 {
-    /// <summary>The player's car with a door and steering wheel, and the skills' effects (Skill03's holds its ghost material).</summary>
-    static GameCar Player()
+    /// <summary>The player's car (unless bare, with a door, steering wheel and seats), and the skills' effects (Skill03's holds its ghost material).</summary>
+    static GameCar Player(bool bare = false)
     {
         RaceFixture.Track();
-        File.AppendAllText(World.DataDir + "asset/car/car_a", "\nDoor 0,0.5,0 MeshRenderer{material=Door}\nSteering 0,0.5,0 MeshRenderer{material=Steer}\nD_Seat_FL -0.4,0.5,0\nD_Seat_FR 0.4,0.5,0");
+        if (!bare)
+            File.AppendAllText(World.DataDir + "asset/car/car_a", "\nDoor 0,0.5,0 MeshRenderer{material=Door}\nSteering 0,0.5,0 MeshRenderer{material=Steer}\nD_Seat_FL -0.4,0.5,0\nD_Seat_FR 0.4,0.5,0");
         foreach (string fx in new[] { "FX_CarBuff", "FX_Skill01_Left", "FX_Skill01_Right", "FX_Skill02" })
             World.Bundle("effect/" + fx.ToLower(), "asset " + fx + " GameObject", ". 0,0,0", "Mesh 0,0,0 MeshRenderer{material=Buff} ParticleSystem");
         World.Bundle("effect/fx_skill03", "asset FX_Skill03 GameObject", ". 0,0,0 ParticleSystem", "ReplaceMaterial 0,0,0 MeshRenderer{material=Ghost}");
@@ -93,6 +94,20 @@ public class SkillTests
         Assert.False(player.Info.Status.AttrBuff.IgnoreCol);
         Assert.Equal("Door", player.CarObj.DataObj.Find("Door").GetComponent<MeshRenderer>().material.name);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception") || l.Contains("not find")));
+    }
+
+    [Fact]
+    public void TheGhostSkillRunsOnACarWithNoDoorSteeringOrSeats()
+    {
+        GameCar player = Player(true);
+        player.SkillMgr.AddSkill(Skill03.ID, new Skill03(player));
+        player.SkillMgr.ToggleSkill(Skill03.ID, true);
+        World.Frames(97);
+        Trigger(player, Skill03.ID);
+        Assert.True(player.Info.Status.AttrBuff.IgnoreCol);
+        player.SkillMgr.StopSkill(Skill03.ID);
+        Assert.False(player.Info.Status.AttrBuff.IgnoreCol);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
     [Fact]
