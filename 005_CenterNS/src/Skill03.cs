@@ -89,10 +89,11 @@ public class Skill03 : Skill {
             if (_cha_Seat_FL_Renderers == null || _cha_Seat_FR_Renderers == null)
                 InitChaMatInfo();
 
-            if (_cha_Seat_FL_Renderers != null && _cha_Seat_FR_Renderers != null) {
+            if (_cha_Seat_FL_Renderers != null) {
                 for (int i = 0; i < _cha_Seat_FL_Renderers.Length; i++)
                     _cha_Seat_FL_Renderers[i].materials = _cha_Seat_FL_MatInfos[i].ReplaceMats;
-
+            }
+            if (_cha_Seat_FR_Renderers != null) {
                 for (int i = 0; i < _cha_Seat_FR_Renderers.Length; i++)
                     _cha_Seat_FR_Renderers[i].materials = _cha_Seat_FR_MatInfos[i].ReplaceMats;
             }
@@ -125,13 +126,15 @@ public class Skill03 : Skill {
                 _carWheelRenderers[i].materials = _carWheelMats;
         }
 
-        if (_cha_Seat_FL_Renderers == null || _cha_Seat_FR_Renderers == null)
+        // Only when no seat was cached, so a ghosted seat's materials are not taken as originals.
+        if (_cha_Seat_FL_Renderers == null && _cha_Seat_FR_Renderers == null)
             InitChaMatInfo();
 
-        if (_cha_Seat_FL_Renderers != null && _cha_Seat_FR_Renderers != null) {
+        if (_cha_Seat_FL_Renderers != null) {
             for (int i = 0; i < _cha_Seat_FL_Renderers.Length; i++)
                 _cha_Seat_FL_Renderers[i].materials = _cha_Seat_FL_MatInfos[i].OriginalMats;
-
+        }
+        if (_cha_Seat_FR_Renderers != null) {
             for (int i = 0; i < _cha_Seat_FR_Renderers.Length; i++)
                 _cha_Seat_FR_Renderers[i].materials = _cha_Seat_FR_MatInfos[i].OriginalMats;
         }
