@@ -57,12 +57,14 @@ public class Skill01 : Skill {
     }
 
     /// <summary>
-    /// Undoes the handling buff and stops the tint effect once the run ends.
+    /// Undoes the handling buff and stops the tint and lane-change effects once the run ends.
     /// </summary>
     protected override void OnPlayEnd() {
         base.OnPlayEnd();
 
         _fxCarBuff.Stop();
+        _fxLeftSkill.Stop();
+        _fxRightSkill.Stop();
         _car.Info.Status.AttrBuff.HandlingAddtion = 0;
     }
 

@@ -46,6 +46,7 @@ public class Skill02 : Skill {
     protected override void OnPlayEnd() {
         base.OnPlayEnd();
         _fxCarBuff.Stop();
+        _fxSkill.Stop();
     }
 
     /// <summary>
@@ -58,7 +59,8 @@ public class Skill02 : Skill {
     }
 
     /// <summary>
-    /// If the run ends mid-boost, this stop is skipped because PlayDeltaTime is already zero.
+    /// If the run ends mid-boost, this stop is skipped because PlayDeltaTime is already zero;
+    /// OnPlayEnd has stopped the effect then.
     /// </summary>
     private void OnNOSExit(int level) {
         if (PlayDeltaTime > 0) {
