@@ -64,14 +64,15 @@ public class CSCompete
     }
 
     /// <summary>
-    /// Unsubscribes both raycast handlers. MatchCar is dereferenced without a null check here.
+    /// Unsubscribes both raycast handlers; a missing match car was never subscribed.
     /// </summary>
     protected void Clearup()
     {
         if (CType != CSCompeteManager.CSCompeteType.AI1)
         {
             PlayerCar.EventListener.RaycastHitHander -= OnPlayerRaycastHit;
-            MatchCar.EventListener.RaycastHitHander -= OnMatchRaycastHit;
+            if (MatchCar != null)
+                MatchCar.EventListener.RaycastHitHander -= OnMatchRaycastHit;
         }
     }
 
