@@ -90,11 +90,12 @@ public class CSCompeteAI3 : CSCompete
             CaptureTime = 0;
         }
 
-        // Outside the ram, the chaser's top speed tracks the player's plus 10 per checkpoint,
-        // capped near 1.2 times the player's. With player 100 and 3 checkpoints, 130 becomes 119.
+        // Outside the ram, the chaser's top speed tracks the player's plus 10 per checkpoint and
+        // less 10 per capture, capped near 1.2 times the player's. With player 100 and 3
+        // checkpoints, 130 becomes 119.
         if (!MatchCar.GetCurController()._isHitMe)
         {
-            MatchCar.Info.Setting.Attr.SpeedMax = PlayerCar.Info.Setting.Attr.SpeedMax + PlayerCar.Info.Status.CheckPoint* 10 - _CaptureIndex * 0;
+            MatchCar.Info.Setting.Attr.SpeedMax = PlayerCar.Info.Setting.Attr.SpeedMax + PlayerCar.Info.Status.CheckPoint* 10 - _CaptureIndex * 10;
             if (MatchCar.Info.Setting.Attr.SpeedMax > PlayerCar.Info.Setting.Attr.SpeedMax * 1.2f)
             {
                 MatchCar.Info.Setting.Attr.SpeedMax = PlayerCar.Info.Setting.Attr.SpeedMax*1.19f;

@@ -86,4 +86,18 @@ public class ContestTests
         Assert.Null(CSCompeteManager.Instance.Get(7));
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
+
+    [Fact]
+    public void AChaserThatCapturesThePlayerFallsBack()
+    {
+        Start();
+        GameCar chaser = Match(GameCar.ControllerType.AI3, 1, -6, 150);
+        CSCompeteManager.Instance.Add(new CSCompeteAI3(1, CSCompeteManager.CSCompeteType.AI3, chaser, 0, 0, 1));
+        World.Frames(1);
+        Assert.Equal(150f, chaser.Info.Setting.Attr.SpeedMax);
+
+        Assert.True(Engine.RunUntil(() => World.Logs.Exists(l => l.Contains("Player Failed")), 300), "the chaser never captured the player");
+        World.Frames(5);
+        Assert.Equal(140f, chaser.Info.Setting.Attr.SpeedMax);
+    }
 }
