@@ -52,14 +52,13 @@ public class CarAttribute
 
     }
 
-    /// <summary>
-    /// SpeedMin and BrakeHandling are not copied, so the copy keeps their defaults of 0 and 0.3.
-    /// </summary>
     public CarAttribute(CarAttribute attribute)
     {
         Acceleration = attribute.Acceleration;
         SpeedMax = attribute.SpeedMax;
+        SpeedMin = attribute.SpeedMin;
         Handling = attribute.Handling;
+        BrakeHandling = attribute.BrakeHandling;
         BrakeAccel = attribute.BrakeAccel;
         SkillID = attribute.SkillID;
         WheelDiameter = attribute.WheelDiameter;

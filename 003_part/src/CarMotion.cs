@@ -173,8 +173,9 @@ public class CarMotion
                 AreaManager.Instance.OnOutOfRaceway(_car.GUID, _car.Info.Status.CurRacewayObj);
             }
             // Going backward, the offset is counted from the previous segment's end, so its length
-            // is added before the switch.
-            _car.Info.Status.CurRacewayMileage += _car.Info.Status.CurRacewayObj.LastRacewayObject.TotalMileage;
+            // is added before the switch (when there is one).
+            if (_car.Info.Status.CurRacewayObj.LastRacewayObject != null)
+                _car.Info.Status.CurRacewayMileage += _car.Info.Status.CurRacewayObj.LastRacewayObject.TotalMileage;
             _car.Info.Status.CurRacewayObj = _car.Info.Status.CurRacewayObj.LastRacewayObject;
         }
 

@@ -98,7 +98,7 @@ public class CarSense
             {
                 RaycastHit hit;
                 int layerMask = 1 << LayerMask.NameToLayer("Terrain");
-                if (Physics.Raycast(lanePointPos + Vector3.up, targetLanePointPos - lanePointPos + Vector3.up, out hit, Mathf.Sqrt(space), layerMask))
+                if (Physics.Raycast(lanePointPos + Vector3.up, targetLanePointPos - lanePointPos, out hit, Mathf.Sqrt(space), layerMask))
                     targetLane = _car.Info.Status.LaneIndex;
             }
 
@@ -162,7 +162,7 @@ public class CarSense
             // from their old rear edge across the whole frame's travel.
             if (_car.IsPlayer)
             {
-                float distance = (r_Col - l_end).magnitude;
+                float distance = (l_end - l_Col).magnitude;
                 Vector3 dir = (l_end - l_Col).normalized;
                 hitsArr = Physics.CapsuleCastAll(l_Col, r_Col, 0.1f, dir, distance, LayerMask.GetMask(carLayers));
             }
@@ -238,7 +238,7 @@ public class CarSense
     /// </summary>
     private void HitSomething(List<RaycastHit> hitList)
     {
-        if (hitList == null || hitList.Count == 0)
+        if (hitList == null)
             return;
 
         _hitList.Clear();

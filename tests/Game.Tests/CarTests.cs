@@ -187,6 +187,7 @@ public class CarTests
         // Placed as NPCCarManager.AddNPCCar places traffic, then driven as GameCar's update does.
         CarSetting setting = new CarSetting { CarDataName = "Car/NPCCar/Car_N", LayerName = "NpcCar", HasAnim = false };
         setting.Attr.SpeedMax = 108;   // 30 m/s: 0.7 m a frame with the 0.7 speed ratio
+        setting.Attr.SpeedMin = 36;
         Car car = new Car();
         AsyncResult created = null;
         car.Create("Npc1", setting, true, areaRoot.transform, Vector3.zero, Vector3.forward, ar => created = ar, null);
@@ -199,7 +200,7 @@ public class CarTests
 
         Assert.Equal(2, car.Sense.TryChangeLane(1));
         Assert.Equal(0, car.Sense.TryChangeLane(-1));
-        GameObject wall = Box(LayerMask.NameToLayer("Terrain"), new Vector3(-3, 1, 15), new Vector3(0.4f, 2, 30));
+        GameObject wall = Box(LayerMask.NameToLayer("Terrain"), new Vector3(-3, 0.6f, 15), new Vector3(0.4f, 1.2f, 30));   // a 1.2 m barrier
         Assert.Equal(-1, car.Sense.TryChangeLane(-1));
         car.Info.Status.LaneIndex = 2;
         Assert.Equal(-1, car.Sense.TryChangeLane(1));
@@ -237,5 +238,16 @@ public class CarTests
         Assert.True(Vector3.Angle(cctv.forward, car.CarObj.CarRootObj.position - cctv.position) < 0.1f);
         car.ToggleCCTVCamera(false);
         Assert.False(cctv.gameObject.activeSelf);
+
+        // Braking holds the car at its minimum speed; driven backward past the first block's start,
+        // it leaves the raceways.
+        car.Stop();
+        for (int i = 0; i < 45; i++) car.Motion.MoveAlongRaceway();
+        Assert.Equal(36f, car.Info.Status.Speed);
+        car.Info.Status.Reverse = true;
+        car.Info.Status.CurRacewayObj = first;
+        car.Info.Status.CurRacewayMileage = 0.5f;
+        for (int i = 0; i < 3; i++) car.Motion.MoveAlongRaceway();
+        Assert.Null(car.Info.Status.CurRacewayObj);
     }
 }
