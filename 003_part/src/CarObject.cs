@@ -93,6 +93,11 @@ public class CarObject : MonoBehaviour
         // clears the way for the new body's wheels. It assumes each holder has at least one child.
         for (int j = 0; j < WheelObjs.Count; j++)
             GameObject.DestroyImmediate(WheelObjs[j].GetChild(0).gameObject);
+        // The brows that InitBody moved from the old body onto the brow pivots go with it too.
+        if (Dp_Brow_L != null && Dp_Brow_L.Find("Root/Pivot/Brow_L") != null)
+            GameObject.Destroy(Dp_Brow_L.Find("Root/Pivot/Brow_L").gameObject);
+        if (Dp_Brow_R != null && Dp_Brow_R.Find("Root/Pivot/Brow_R") != null)
+            GameObject.Destroy(Dp_Brow_R.Find("Root/Pivot/Brow_R").gameObject);
 
         GameObject body = GameObject.Instantiate(obj) as GameObject;
         body.SetActive(true);
@@ -435,16 +440,16 @@ public class CarObject : MonoBehaviour
     // 更新包裹体
     void UpdateBody()
     {
-        // Unlike InitBody, this checks the existing attachment points, not the new markers. A body
-        // without seat markers will throw here.
+        // Unlike InitBody, this creates no attachment points: existing ones move to the new body's
+        // markers, and one whose marker the new body lacks stays where it is.
         Transform dp_seat_fl = DataObj.Find("D_Seat_FL");
-        if (Dp_Seat_FL != null)
+        if (Dp_Seat_FL != null && dp_seat_fl != null)
         {
             Dp_Seat_FL.position = dp_seat_fl.position;
             Dp_Seat_FL.rotation = Quaternion.LookRotation(dp_seat_fl.forward);
         }
         Transform dp_seat_fr = DataObj.Find("D_Seat_FR");
-        if (Dp_Seat_FR != null)
+        if (Dp_Seat_FR != null && dp_seat_fr != null)
         {
             Dp_Seat_FR.position = dp_seat_fr.position;
             Dp_Seat_FR.rotation = Quaternion.LookRotation(dp_seat_fr.forward);
@@ -463,14 +468,20 @@ public class CarObject : MonoBehaviour
         _car.Info.Status.BodyLength = Dp_Front.position.z - Dp_Rear.position.z;
         _car.Info.Status.FrontLength = Dp_Front.position.z - _chassisMesh.position.z;
 
+        // The new body's brows go onto the brow pivots, as in InitBody.
+        Transform leftDoor = DataObj.Find("Brow_L");
+        if (leftDoor != null)   leftDoor.parent = Dp_Brow_L.Find("Root/Pivot");
+        Transform rightDoor = DataObj.Find("Brow_R");
+        if (rightDoor != null)  rightDoor.parent = Dp_Brow_R.Find("Root/Pivot");
+
         _car.EventListener.OnChangeBodyCompleted();
     }
     // 更新特效挂点 - 这种是根据wheel偏心的车辆 需要换算特效挂点
     void UpdateEffectDummyPoints()
     {
-        // Reading MeshFilter.mesh makes a per-object copy of the mesh. The bounds are in the
-        // mesh's local space.
-        Bounds bounds = BodyMeshRenderObj.GetComponent<MeshFilter>().mesh.bounds;
+        // The shared mesh is read, as reading MeshFilter.mesh would make a per-object copy. The
+        // bounds are in the mesh's local space.
+        Bounds bounds = BodyMeshRenderObj.GetComponent<MeshFilter>().sharedMesh.bounds;
         // Distance between the body's origin and the front-left wheel marker. It shifts the bounds
         // centre into the wheel-aligned frame. Example: bounds centre z 0.2 and a marker at z 1.4
         // give a centre z of -1.2.
@@ -1078,10 +1089,12 @@ public class CarObject : MonoBehaviour
             if (Dp_Brow_L == null)
                 Dp_Brow_L = Utility.Instance.CreateGameObject(_chassisEffectRoot, "D_Brow_L").transform;
 
-            // A fresh Root/Pivot pair is added on every call, even when the brow point already
-            // existed. Find("Root/Pivot") returns the first match.
-            Transform t = Utility.Instance.CreateGameObject(Dp_Brow_L, "Root").transform;
-            Utility.Instance.CreateGameObject(t, "Pivot");
+            // The Root/Pivot pair is added once; a later call keeps the one already there.
+            if (Dp_Brow_L.Find("Root/Pivot") == null)
+            {
+                Transform t = Utility.Instance.CreateGameObject(Dp_Brow_L, "Root").transform;
+                Utility.Instance.CreateGameObject(t, "Pivot");
+            }
         }
         else
         {
@@ -1095,8 +1108,11 @@ public class CarObject : MonoBehaviour
             if (Dp_Brow_R == null)
                 Dp_Brow_R = Utility.Instance.CreateGameObject(_chassisEffectRoot, "D_Brow_R").transform;
 
-            Transform t = Utility.Instance.CreateGameObject(Dp_Brow_R, "Root").transform;
-            Utility.Instance.CreateGameObject(t, "Pivot");
+            if (Dp_Brow_R.Find("Root/Pivot") == null)
+            {
+                Transform t = Utility.Instance.CreateGameObject(Dp_Brow_R, "Root").transform;
+                Utility.Instance.CreateGameObject(t, "Pivot");
+            }
         }
         else
         {

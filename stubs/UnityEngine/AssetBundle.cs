@@ -152,6 +152,7 @@ namespace UnityEngine
                     Type type = FindType(typeName);
                     Component c = type == typeof(Transform) ? tf : tf.gameObject.GetComponent(type);
                     if (c == null || type != c.GetType()) c = tf.gameObject.AddComponent(type);
+                    if (c is MeshFilter) ((MeshFilter)c).sharedMesh = new Mesh { name = tf.name };   // blank art
                     Apply(c, values);
                 }
             }

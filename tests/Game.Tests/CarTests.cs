@@ -4,13 +4,15 @@ using Xunit;
 
 public class CarTests
 {
-    /// <summary>A car body: collider, body mesh, wheel mesh and the D_* marker nodes CarObject reads.</summary>
-    static string[] Body(string name, string extra = "")
+    /// <summary>A car body: collider, body mesh, wheel mesh, a brow and the D_* marker nodes CarObject reads.</summary>
+    static string[] Body(string name, params string[] extra)
     {
-        return new[] { "asset " + name + " GameObject", ". 0,0,0 BoxCollider{size=2,1.5,4.4}", "Body 0,0.5,0 MeshRenderer MeshFilter",
+        List<string> l = new List<string> { "asset " + name + " GameObject", ". 0,0,0 BoxCollider{size=2,1.5,4.4}", "Body 0,0.5,0 MeshRenderer MeshFilter",
             "Wheel 0,0,0 MeshRenderer", "D_Wheel_FL -0.8,0.35,1.4", "D_Wheel_FR 0.8,0.35,1.4", "D_Wheel_RL -0.8,0.35,-1.3",
             "D_Wheel_RR 0.8,0.35,-1.3", "D_Light_FL -0.6,0.6,2.1", "D_Light_FR 0.6,0.6,2.1", "D_Light_RL -0.6,0.6,-2.3",
-            "D_Light_RR 0.6,0.6,-2.3", "D_Front 0,0.5,2.2", "D_Rear 0,0.5,-2.4", extra };
+            "D_Light_RR 0.6,0.6,-2.3", "D_Front 0,0.5,2.2", "D_Rear 0,0.5,-2.4", "D_Brow_L -0.7,0.8,1", "Brow_L -0.7,0.8,1 MeshRenderer" };
+        l.AddRange(extra);
+        return l.ToArray();
     }
 
     static void Fx(string name) { World.Bundle("effect/" + name.ToLower(), "asset " + name + " GameObject", ". 0,0,0 ParticleSystem"); }
@@ -31,7 +33,7 @@ public class CarTests
     {
         World.New();
         World.Manifest();
-        World.Bundle("car/player/car_a", Body("Car_A", "D_Light_FL/FX_FrontLight 0,0,0 ParticleSystem"));
+        World.Bundle("car/player/car_a", Body("Car_A", "D_Light_FL/FX_FrontLight 0,0,0 ParticleSystem", "D_Seat_FL -0.4,0.6,0.2"));
         World.Bundle("car/player/car_b", Body("Car_B"));
         World.Bundle("car/anim/car_animctrller", "asset Car_AnimCtrller RuntimeAnimatorController");
         foreach (string fx in new[] { "FX_Brake", "FX_Turn", "FX_Skid", "FX_Invincible", "FX_Change" }) Fx(fx);
@@ -92,6 +94,9 @@ public class CarTests
         car.Start();
         Assert.Equal(1, car.Info.RigInput.Motor);
         Assert.Equal(car.Info.Status.LaneIndex, car.Info.Status.HorizontalPosition);
+        // Car_B has no seat marker; the brows move to the new body's.
+        Transform brow = root.Find("BodyMesh/ChassisMesh/EffectRoot/D_Brow_L/Root/Pivot/Brow_L");
+        Assert.NotNull(brow);
         car.StartChangeBody("Car/Player/Car_B");
         Assert.True(On(car.Effects["Effect/FX_Change"]));
         bool changed = false;
@@ -104,6 +109,9 @@ public class CarTests
         World.Frames(1);
         Assert.Null(root.Find("BodyMesh/ChassisMesh/Car_A"));
         Assert.All(car.CarObj.WheelObjs, w => Assert.Equal(1, w.childCount));
+        Assert.True(brow == null);
+        Assert.Null(car.CarObj.DataObj.Find("Brow_L"));
+        Assert.NotNull(root.Find("BodyMesh/ChassisMesh/EffectRoot/D_Brow_L/Root/Pivot/Brow_L"));
         World.Frames(130);  // 5 s: the change effect stops
         Assert.False(On(car.Effects["Effect/FX_Change"]));
 
