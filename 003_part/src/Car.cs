@@ -609,8 +609,9 @@ public class Car
 
 	private void Finish(Animator anim = null)
 	{
-		// Any exception in this setup is only logged as a warning. In that case the create
-		// callback may never be called.
+		// Any exception in this setup is logged as a warning. If the create callback has not been
+		// called yet, it then gets ResultCode -1, as after a failed load.
+		bool calledBack = false;
 		try {
 			if (null != anim)
 				Animator = new CarAnimator(this, anim);
@@ -640,11 +641,16 @@ public class Car
 			// here and ends in the catch.
 			car.CarObj.CarRootObj.gameObject.SetActive(true);
 
+			calledBack = true;
 			if (null != car._createCallback)
 				car._createCallback(car._createResult);
 
 		} catch (Exception e) {
 			Debug.LogWarning("Car.Finish e : " + e.ToString());
+			if (!calledBack && null != _createCallback) {
+				_createResult.ResultCode = -1;
+				_createCallback(_createResult);
+			}
 		}
 	}
 

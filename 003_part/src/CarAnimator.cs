@@ -60,6 +60,8 @@ public class CarAnimator
 
     public bool IsPlaying(int animClip)
     {
+        if (null == AnimatorCom)
+            return false;
         // Only layer 0 is checked, and it must be compared against the full-path hash constants
         // above.
         return animClip == AnimatorCom.GetCurrentAnimatorStateInfo(0).fullPathHash;
