@@ -139,8 +139,10 @@ public class CareerManager
 
     private void OnPlayerCar_ArriveTerminal()
     {
-        // Reaching the finish line completes the mission whatever its type.
-        _missionCompleted = true;
+        // Reaching the finish line completes a mileage or time mission; a count mission (overtakes,
+        // combo, crashes, coins) stays as its goal left it.
+        if (_missionInfo.Type == PlayManager.SettlementType.TotalMileage || _missionInfo.Type == PlayManager.SettlementType.TotalTime)
+            _missionCompleted = true;
         if (!PlayManager.Instance.HasFailed)
         {
             // The bonus needs no failure and remaining time at least Bonus, e.g. Bonus 10 with 12

@@ -86,7 +86,7 @@ public class PickUpTests
     }
 
     [Fact]
-    public void ACareerMissionCountsThePlayersCoinsAndQueuesOneWin()
+    public void ACareerMissionIsMetByItsCountOrAtTheFinishLineAndQueuesOneWin()
     {
         GameCar player = Track();
         List<PlayManager.PlayTaskType> results = new List<PlayManager.PlayTaskType>();
@@ -117,17 +117,26 @@ public class PickUpTests
         Assert.True(bonus);
         Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, results);
 
-        // At the finish line the career queues the Win and the race clock stops: no time-out follows.
+        // At the finish line a mileage mission is met and queues the Win; a coin mission short of
+        // its goal is not met and queues nothing. The race clock stops there: no time-out follows.
         CareerManager.Instance.UnInit();
-        player = RaceTests.Race(PlayManager.PlayMode.Countdown_NoCheck_Terminal, 15, RaceTests.Points());
-        results.Clear();
-        PlayManager.Instance.PlayResultHander = t => results.Add(t);
-        CareerManager.Instance.Init(2, mission, player);
-        CareerManager.Instance.Start();
-        RaceTests.Course(player);
-        Assert.True(Engine.RunUntil(() => results.Count > 0, 900), "the terminal gate was never passed");
-        World.Frames(900);
-        Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, results);
-        Assert.False(PlayManager.Instance.HasFailed);
+        foreach (PlayManager.SettlementType type in new[] { PlayManager.SettlementType.TotalMileage, PlayManager.SettlementType.CollectCoins })
+        {
+            player = RaceTests.Race(PlayManager.PlayMode.Countdown_NoCheck_Terminal, 15, RaceTests.Points());
+            results.Clear();
+            PlayManager.Instance.PlayResultHander = t => results.Add(t);
+            mission.Type = type;
+            CareerManager.Instance.Init(2, mission, player);
+            CareerManager.Instance.Start();
+            bool reported = false;
+            CareerManager.Instance.MissionResultHander = (m, b) => { completed = m; reported = true; };
+            RaceTests.Course(player);
+            Assert.True(Engine.RunUntil(() => reported, 900), "the terminal gate was never passed");
+            World.Frames(900);
+            Assert.Equal(type == PlayManager.SettlementType.TotalMileage, completed);
+            Assert.Equal(completed ? new[] { PlayManager.PlayTaskType.Win } : new PlayManager.PlayTaskType[0], results);
+            Assert.False(PlayManager.Instance.HasFailed);
+            CareerManager.Instance.UnInit();
+        }
     }
 }
