@@ -65,6 +65,11 @@ public class MetaTests
         Center.Controller.OnRequest(7, 5);
         Center.Controller.OnRequest(7, 5);
         Assert.Equal(5, heard);
+        // A callback that sends the request again hears the answer to it.
+        Center.Controller.SendRequest(7, "login", r => { heard += r; Center.Controller.SendRequest(7, "login", r2 => heard += r2); });
+        Center.Controller.OnRequest(7, 1);
+        Center.Controller.OnRequest(7, 10);
+        Assert.Equal(16, heard);
         for (int i = 0; i < 3; i++) { Engine.Frame(); Center.Update(); }
 
         UserData user = Center.Data.User;

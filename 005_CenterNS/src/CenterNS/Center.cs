@@ -70,12 +70,14 @@ namespace CenterNS {
         }
 
         /// <summary>
-        /// Each callback fires once and is then dropped; unknown opcodes are ignored.
+        /// Each callback is dropped before it fires once, so a request it sends keeps its own
+        /// callback; unknown opcodes are ignored.
         /// </summary>
         public void OnRequest(int opCode, int result) {
             if (this._onRequests.ContainsKey(opCode)) {
-                this._onRequests[opCode](result);
+                Action<int> onRequest = this._onRequests[opCode];
                 this._onRequests.Remove(opCode);
+                onRequest(result);
             }
         }
     }
