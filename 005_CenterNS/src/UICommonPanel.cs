@@ -70,18 +70,17 @@ public class UICommonPanel
     }
 
     /// <summary>
-    /// All three dialogs must have been found in the constructor, otherwise this throws on the null
-    /// one.
+    /// A dialog that the constructor did not find is skipped.
     /// </summary>
     public void HideAll()
     {
         // Each object is deactivated only if it is active, so calling this when nothing is shown
         // does nothing.
-        if ( WaittingDlg.Obj.gameObject.activeSelf )
+        if ( WaittingDlg != null && WaittingDlg.Obj.gameObject.activeSelf )
             WaittingDlg.Obj.gameObject.SetActive(false);
-        if ( MessageBoxDlg.Obj.gameObject.activeSelf )
+        if ( MessageBoxDlg != null && MessageBoxDlg.Obj.gameObject.activeSelf )
             MessageBoxDlg.Obj.gameObject.SetActive(false);
-        if ( ShopMessageBoxDlg.Obj.gameObject.activeSelf )
+        if ( ShopMessageBoxDlg != null && ShopMessageBoxDlg.Obj.gameObject.activeSelf )
             ShopMessageBoxDlg.Obj.gameObject.SetActive(false);
     }
 }

@@ -229,6 +229,14 @@ public class MetaTests
         Assert.False(box.activeSelf || shopBox.activeSelf);
         Assert.Equal(new[] { "quit 1", "saved 0", "next 0", "buy 0" }, answers);
 
+        // A panel holding only the waiting dialog shows it.
+        Transform waitRoot = Build("GUIRoot/Canvas/UIWaitPanel", "WaittingDlg/TX_Status:Text");
+        UICommonPanel waitOnly = new UICommonPanel(waitRoot);
+        waitOnly.WaittingDlg.Hide();
+        waitOnly.ToggleWaittingDlg(true, "Loading");
+        Assert.True(waitOnly.WaittingDlg.Obj.activeSelf);
+        Assert.Equal("Loading", TextOf(waitRoot, "WaittingDlg/TX_Status"));
+
         Transform pvp = Build("GUIRoot/Canvas/UILoadingPVPGamePanel", "Progress/TX_Info:Text", "Base/TX_Player1:Text",
             "Base/TX_Player1/TX_CarName:Text", "Base/TX_Player2:Text", "Base/TX_Player2/TX_CarName:Text");
         Center.View.SeachPanel = new UISeachPanel();
