@@ -82,8 +82,8 @@ public class UIShopDlg
                 Transform myItemT = panelT.Find(itemname);
                 if ( myItemT == null )
                     myItemT = Utility.Instance.CloneGameObject(panelT, itemT.gameObject, itemname).transform;
-                // Only items up to the list's current count are activated; extra items left from a
-                // longer earlier list are not hidden here.
+                // Items up to the list's current count are activated; extra items left from a
+                // longer earlier list are hidden after the loop.
                 myItemT.gameObject.SetActive(true);
 
                 Transform itemTypeTyT = myItemT.Find("ItemType/IM_" + list[i].ItemType);
@@ -125,6 +125,8 @@ public class UIShopDlg
 
                 }
             }
+            for ( int i = list.Count; panelT.Find("ShopItem_" + i) != null; i++ )
+                panelT.Find("ShopItem_" + i).gameObject.SetActive(false);
 
             // The panel for each data group is recorded so Show and HideAll can reach it.
             _panelGos[item.Key] = panelT.gameObject;

@@ -154,6 +154,12 @@ public class MetaTests
         Click(dlg, "ShopPanel_1/ShopItem_1/BT_Buy-1-1");
         Assert.Equal(new long[] { 1000, 600, 0 }, Center.Data.User.Currency);
 
+        // Shop data with fewer items hides the items left over.
+        Center.Data.Shop.ShopItems[1].RemoveAt(1);
+        Center.Data.Shop.ChangedHander();
+        Assert.True(dlg.Find("ShopPanel_1/ShopItem_0").gameObject.activeSelf);
+        Assert.False(dlg.Find("ShopPanel_1/ShopItem_1").gameObject.activeSelf);
+
         dlg.Find("BT_Exit").GetComponent<Button>().onClick.Invoke();
         Assert.False(dlg.gameObject.activeSelf || dlg.parent.gameObject.activeSelf);
     }
