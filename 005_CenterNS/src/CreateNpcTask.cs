@@ -27,7 +27,8 @@ internal class CreateNPCTask : Task
 
     public override bool Equals(object obj)
     {
-        return (obj as CreateNPCTask).GUID == GUID;
+        CreateNPCTask task = obj as CreateNPCTask;
+        return task != null && task.GUID == GUID;
     }
 
     public override int GetHashCode()
