@@ -17,7 +17,8 @@ internal class PreloadCarTask : Task
     /// </summary>
     public override bool Equals(object obj)
     {
-        return (obj as PreloadCarTask).CarDataName == CarDataName;
+        PreloadCarTask task = obj as PreloadCarTask;
+        return task != null && task.CarDataName == CarDataName;
     }
 
     public override int GetHashCode()
