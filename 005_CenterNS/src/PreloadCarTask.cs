@@ -23,7 +23,7 @@ internal class PreloadCarTask : Task
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(CarDataName);
     }
 
     public override void Start()
