@@ -143,10 +143,10 @@ public class CareerManager
         // combo, crashes, coins) stays as its goal left it.
         if (_missionInfo.Type == PlayManager.SettlementType.TotalMileage || _missionInfo.Type == PlayManager.SettlementType.TotalTime)
             _missionCompleted = true;
-        if (!PlayManager.Instance.HasFailed)
+        if (_missionCompleted && !PlayManager.Instance.HasFailed)
         {
-            // The bonus needs no failure and remaining time at least Bonus, e.g. Bonus 10 with 12
-            // left earns it, with 9 left does not.
+            // The bonus needs the mission met, no failure and remaining time at least Bonus, e.g.
+            // Bonus 10 with 12 left earns it, with 9 left does not.
             _bonusCompleted = (_playerCar.CStatus.CountdownTime >= _missionInfo.Bonus ? true : false);
         }
         else

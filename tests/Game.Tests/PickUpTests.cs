@@ -118,8 +118,10 @@ public class PickUpTests
         Assert.Equal(new[] { PlayManager.PlayTaskType.Win }, results);
 
         // At the finish line a mileage mission is met and queues the Win; a coin mission short of
-        // its goal is not met and queues nothing. The race clock stops there: no time-out follows.
+        // its goal is not met, earns no bonus and queues nothing. The race clock stops there: no
+        // time-out follows.
         CareerManager.Instance.UnInit();
+        mission.Bonus = 0;
         foreach (PlayManager.SettlementType type in new[] { PlayManager.SettlementType.TotalMileage, PlayManager.SettlementType.CollectCoins })
         {
             player = RaceTests.Race(PlayManager.PlayMode.Countdown_NoCheck_Terminal, 15, RaceTests.Points());
@@ -129,11 +131,12 @@ public class PickUpTests
             CareerManager.Instance.Init(2, mission, player);
             CareerManager.Instance.Start();
             bool reported = false;
-            CareerManager.Instance.MissionResultHander = (m, b) => { completed = m; reported = true; };
+            CareerManager.Instance.MissionResultHander = (m, b) => { completed = m; bonus = b; reported = true; };
             RaceTests.Course(player);
             Assert.True(Engine.RunUntil(() => reported, 900), "the terminal gate was never passed");
             World.Frames(900);
             Assert.Equal(type == PlayManager.SettlementType.TotalMileage, completed);
+            Assert.Equal(completed, bonus);
             Assert.Equal(completed ? new[] { PlayManager.PlayTaskType.Win } : new PlayManager.PlayTaskType[0], results);
             Assert.False(PlayManager.Instance.HasFailed);
             CareerManager.Instance.UnInit();
