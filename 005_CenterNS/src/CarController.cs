@@ -94,9 +94,9 @@ public class CarAI3Controller : CarController
         LaggingDist = 50;
         FollowPlayerDist = 8;
 
-        // Stores handling multiplied by 100 and writes it back to the attribute when not in kill
+        // Stores the configured handling and writes it back to the attribute when not in kill
         // mode.
-        _defaultHanding = _car.Info.Setting.Attr.Handling * 100f;
+        _defaultHanding = _car.GCSetting.Handling;
     }
 
     public override void Update()

@@ -41,6 +41,7 @@ public class GameplayTests
         Assert.True(player.CurNOS.IsPlaying);
         Assert.True(player.GCAudio._turboLasting.isPlaying);
         Assert.Equal(1, ai.Info.Status.LaneIndex);
+        Assert.Equal(0.5f, ai.Info.Setting.Attr.Handling);
 
         // Out of lives, the race puts the player into rebirth: slow motion for 3 s of real time.
         player.CStatus.Life = 0;
