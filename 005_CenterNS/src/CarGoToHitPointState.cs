@@ -95,7 +95,7 @@ public class CarGoToHitPointState : CarState
                     Debug.LogWarning("There is no _DriftEnd in " + _car.Info.Status.CurRacewayObj.transform.parent.name);
                     _car.Info.Status.CurRacewayMileage = 0f;
                 }
-                if (_car.StateMgr.CurStateId != CarOverStopState.ID || _car.StateMgr.CurStateId != CarOverRollState.ID) _car.StateMgr.ChangeState(CarRunState.ID);
+                if (_car.StateMgr.CurStateId != CarOverStopState.ID && _car.StateMgr.CurStateId != CarOverRollState.ID) _car.StateMgr.ChangeState(CarRunState.ID);
                 _delayTime = 0f;
                 _startDelay = false;
             }

@@ -59,6 +59,12 @@ public class GameplayTests
         player.StateMgr.ChangeState(CarGoToHitPointState.ID);
         Assert.Equal(CarGoToHitPointState.ID, player.StateMgr.CurStateId);
         Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId == "CarRunState", 40));
+        // A race that ends at the respawn keeps the car in its game-over stop.
+        player.EventListener.ReSpawnHander = () => player.StateMgr.ChangeState(CarOverStopState.ID);
+        player.StateMgr.ChangeState(CarGoToHitPointState.ID);
+        Assert.True(Engine.RunUntil(() => player.StateMgr.CurStateId != CarGoToHitPointState.ID, 40));
+        World.Frames(1);
+        Assert.Equal(CarOverStopState.ID, player.StateMgr.CurStateId);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
