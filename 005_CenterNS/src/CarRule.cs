@@ -160,10 +160,10 @@ public class CarRule
         }
         else if (markName == "ChangeSceneSetting")
         {
-            // Only the next raceway is checked for null here, although the previous one is used as
-            // well.
+            // On the first raceway there is no previous block, and only the next one's setting is
+            // loaded.
             if (_car.Info.Status.CurRacewayObj != null && _car.Info.Status.CurRacewayObj.NextRacewayObject != null)
-                AreaManager.Instance.UpdateSceneSetting(_car.Info.Status.CurRacewayObj.LastRacewayObject.ParentBlock, _car.Info.Status.CurRacewayObj.NextRacewayObject.ParentBlock);
+                AreaManager.Instance.UpdateSceneSetting(_car.Info.Status.CurRacewayObj.LastRacewayObject != null ? _car.Info.Status.CurRacewayObj.LastRacewayObject.ParentBlock : null, _car.Info.Status.CurRacewayObj.NextRacewayObject.ParentBlock);
         }
         else if (markName.EndsWith("_DriftBegin"))
         {

@@ -102,6 +102,22 @@ public class GameplayTests
     }
 
     [Fact]
+    public void TheSceneSettingMarkerOnTheFirstBlockLoadsTheNextBlocksSetting()
+    {
+        RaceFixture.Track();
+        GameCar player = RaceFixture.Player();
+        string loaded = null;
+        AreaManager.Instance.SceneSettingUpdateHander = (name, setting) => loaded = name;
+        GameObject mark = Utility.Instance.CreateGameObject(AreaManager.Instance.GetBlock(0).RacewayObj.transform, "ChangeSceneSetting");
+        mark.transform.localPosition = new Vector3(0, 0, 60);
+        mark.AddComponent<BoxCollider>().size = new Vector3(20, 4, 1);
+        mark.layer = LayerMask.NameToLayer("MarkPoint");
+        Assert.True(Engine.RunUntil(() => loaded != null, 100));
+        Assert.Equal("Area01_Road", loaded);
+        Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
+    }
+
+    [Fact]
     public void TrafficFillsItsPoolsSpawnsBothWaysAndRecyclesCarsThatFallBehind()
     {
         RaceFixture.Track();
