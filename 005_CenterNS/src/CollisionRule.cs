@@ -623,6 +623,7 @@ public class CollisionRule
                     hitTarget.Info.Status.CurLimitSpeed = hitTarget.Info.Status.Speed * RuleManager.Instance.RearEndSpeedRadio;
                     hitTarget.Info.Status.CurLimitTime = RuleManager.Instance.PunishDuration;
                     hitTarget.StateMgr.PunishTime = RuleManager.Instance.PunishDuration;
+                    _punishTime = RuleManager.Instance.PunishDuration;
                     hitTarget.CStatus.Life -= 1;
                     if (hitTarget != null)
                         hitTarget.Animator.DipCrash();

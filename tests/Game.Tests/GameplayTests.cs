@@ -209,6 +209,21 @@ public class GameplayTests
         Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
         Assert.Equal(0f, npc.Info.Status.AttrBuff.HandlingAddtion);
         Assert.NotEqual(1, npc.Info.Status.LaneIndex);
+
+        // Under NOS the car pushed aside keeps its lowered handling for the punish time as well.
+        RaceFixture.Track();
+        RuleManager.Instance.Init();
+        player = RaceFixture.Player();
+        player.CurNOS.FillNOSTime = 0.1f;
+        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, 1, 30);
+        World.Frames(5);
+        Key(KeyCode.W, 0);
+        Assert.True(player.CurNOS.IsPlaying);
+        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        World.Frames(5);
+        Assert.Equal(-0.5f, npc.Info.Status.AttrBuff.HandlingAddtion);
+        Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
+        Assert.Equal(0f, npc.Info.Status.AttrBuff.HandlingAddtion);
         Assert.Empty(World.Logs.FindAll(l => l.Contains("Exception")));
     }
 
