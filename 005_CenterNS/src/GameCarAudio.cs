@@ -203,7 +203,7 @@ public class GameCarAudio {
 			targetPitch = 0.0f;
 		}else{
 			// Above GearSpeeds[_gearMax] counts as gear 6. Below the first entry counts as gear 1.
-			// Otherwise gear i+1 covers [GearSpeeds[i], GearSpeeds[i+1]). This needs GearSpeeds
+			// Otherwise gear i+2 covers [GearSpeeds[i], GearSpeeds[i+1]). This needs GearSpeeds
 			// sorted ascending and non-empty.
 			if(_car.Info.Status.Speed > _car.GCSetting.ETAudio.GearSpeeds[_gearMax])
 				_currentGear = 6;
@@ -212,7 +212,7 @@ public class GameCarAudio {
 			else{
 				for (int i = 0; i < _car.GCSetting.ETAudio.GearSpeeds.Count - 1; i++) {
 					if (_car.Info.Status.Speed >= _car.GCSetting.ETAudio.GearSpeeds[i] && _car.Info.Status.Speed < _car.GCSetting.ETAudio.GearSpeeds[i + 1]) {
-						_currentGear = i + 1;
+						_currentGear = i + 2;
 						break;
 					}
 				}
@@ -224,8 +224,8 @@ public class GameCarAudio {
 			if(_currentGear == 1){
 				targetPitch = (_car.Info.Status.Speed - _car.Info.Setting.Attr.SpeedMin) / (_car.GCSetting.ETAudio.GearSpeeds[0] - _car.Info.Setting.Attr.SpeedMin);
 			}else if(_currentGear > 1 && _currentGear < 6){
-				float minSpeed = _car.GCSetting.ETAudio.GearSpeeds[_currentGear-1];
-				float maxSpeed = _car.GCSetting.ETAudio.GearSpeeds[_currentGear];
+				float minSpeed = _car.GCSetting.ETAudio.GearSpeeds[_currentGear-2];
+				float maxSpeed = _car.GCSetting.ETAudio.GearSpeeds[_currentGear-1];
 				targetPitch = (_car.Info.Status.Speed - minSpeed) / (maxSpeed - minSpeed);
 			}
 		}

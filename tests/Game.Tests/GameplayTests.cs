@@ -18,6 +18,10 @@ public class GameplayTests
     {
         RaceFixture.Track();
         GameCar player = RaceFixture.Player();
+        // The engine's pitch follows the speed through each gear band, the one from 40 to 80 as well.
+        World.Frames(1);
+        Assert.InRange(player.Info.Status.Speed, 40, 80);
+        Assert.Equal(0.5f + (player.Info.Status.Speed - 40) / 40, player.GCAudio._engineSource.pitch, 3);
         GameCar ai = RaceFixture.Car(GameCar.ControllerType.AI3, 3, -20, false, 150);
         player.CurNOS.FillNOSTime = 1;
         World.Frames(20);
