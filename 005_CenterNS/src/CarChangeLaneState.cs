@@ -145,7 +145,7 @@ public class CarChangeLaneState : CarState
                 _car.StateMgr.CurChangeLaneStatus.Stage1_Duration = _car.StateMgr.CurChangeLaneStatus.ChangedDuration * 0.3f;
                 _car.StateMgr.CurChangeLaneStatus.Stage1_AnimValueTo = Mathf.Lerp(_car.StateMgr.Direction, 0f, (_car.StateMgr.LastChangeLaneRemainDur + _car.StateMgr.CurChangeLaneStatus.Stage1_Duration) / (level + _car.Info.Status.AttrBuff.HandlingAddtion));
 			
-			    _car.StateMgr.CurChangeLaneStatus.Stage2_Duration = level + _car.Info.Status.AttrBuff.HandlingAddtion - _car.StateMgr.CurChangeLaneStatus.Stage1_Duration;
+			    _car.StateMgr.CurChangeLaneStatus.Stage2_Duration = _car.StateMgr.CurChangeLaneStatus.ChangedDuration - _car.StateMgr.CurChangeLaneStatus.Stage1_Duration;
             }
             else
             {
