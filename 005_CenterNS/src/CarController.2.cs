@@ -313,8 +313,8 @@ public class CarController
 
                     // 是否有效的车道
                     bool canChange = false;
-                    // When nLaneIndex is still -1 the target lane lookup gets -1; a null result
-                    // then counts as a free lane.
+                    // A target lane with no car ahead counts as free; with nLaneIndex still -1
+                    // no lane was chosen and the car stays.
                     GameCar otherFrontCar = _car.RequestFrontCar(nLaneIndex, 0);
                     if (otherFrontCar != null) {
                         float len = _car.RequestDistance(otherFrontCar.GUID);
@@ -322,14 +322,13 @@ public class CarController
                         // far as the blocker in the current lane.
                         if (len >= dist)
                             canChange = true;
-                    } else {
+                    } else if (nLaneIndex != -1) {
                         canChange = true;
                     }
 
                     // 转换
                     if (canChange) {
-                        // An nLaneIndex of -1 falls to the left branch, and the later lane check
-                        // then picks LaneIndex - 1.
+                        // A target lane below the current one turns left.
                         if (nLaneIndex > _car.Info.Status.LaneIndex) {
                             turnLeft = false;
                             turnRight = true;
