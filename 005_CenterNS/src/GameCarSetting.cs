@@ -46,6 +46,7 @@ public class GameCarSetting
 		NOSLevel = setting.NOSLevel;
 		NOSDuration = setting.NOSDuration;
 		LayerName = setting.LayerName;
+		BrakeAccel = setting.BrakeAccel;
 		FX = new CarEffect(setting.FX);
 		SFX = new CarSoundEffect(setting.SFX);
 		ETAudio = new EngineTurboAudio(setting.ETAudio);
@@ -66,6 +67,7 @@ public class GameCarSetting
 		NOSLevel = setting.NOSLevel;
 		NOSDuration = setting.NOSDuration;
 		LayerName = setting.LayerName;
+		BrakeAccel = setting.BrakeAccel;
 		FX = new CarEffect(setting.FX);
 		SFX = new CarSoundEffect(setting.SFX);
 	}
