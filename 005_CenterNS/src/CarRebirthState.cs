@@ -37,9 +37,9 @@ public class CarRebirthState : CarState
 
         //重生时间设为真实时间
         startPhyTime = Time.fixedDeltaTime;
-        // Scaling the physics step by the time scale keeps physics smooth in slow motion; note
-        // this runs before the time scale is set to 0.15.
-        Time.fixedDeltaTime *= Time.timeScale;
+        // Scaling the physics step by the slow-motion time scale set below (0.15) keeps physics
+        // smooth in slow motion.
+        Time.fixedDeltaTime *= 0.15f;
 
         // Real time is used because scaled time runs at only 0.15 here.
         _currentTime = Time.realtimeSinceStartup;
