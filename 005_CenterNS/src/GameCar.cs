@@ -261,6 +261,7 @@ public class GameCar : Car
         if (_fxDraft1 != null)
             _fxDraft1.Destory();
         _fxDraft1 = null;
+        _isFxDraftPlaying = false;
     }
 
     /// <summary>
