@@ -153,9 +153,10 @@ public class BezierCurveObject : MonoBehaviour
     public void DeleteACPoint()
     {
         if (_transform == null) _transform = transform;
-        // Children are destroyed one at a time from index 0, because DestroyImmediate shifts the
-        // remaining children down.
-        if (_transform.childCount <= 2)
+        // With a single piece left (its two anchors, and the sample holder once baked) every child
+        // is destroyed, one at a time from index 0, because DestroyImmediate shifts the remaining
+        // children down.
+        if (PointObjs.Count <= 4)
         {
             var count = _transform.childCount;
             for (int i = 0; i < count; ++i)
@@ -166,10 +167,14 @@ public class BezierCurveObject : MonoBehaviour
         else
         {
             // Entries are taken from the end of PointObjs, so the list must reflect the current
-            // children, as it does after AddACPoint or Bake.
+            // children, as it does after AddACPoint or Bake. The last anchor goes with its handle,
+            // and so does the neighbour's handle toward it; the neighbour stays.
             Object.DestroyImmediate(PointObjs[PointObjs.Count - 1].gameObject);
             PointObjs.RemoveAt(PointObjs.Count - 1);
             Object.DestroyImmediate(PointObjs[PointObjs.Count - 1].gameObject);
+            PointObjs.RemoveAt(PointObjs.Count - 1);
+            Object.DestroyImmediate(PointObjs[PointObjs.Count - 1].gameObject);
+            PointObjs.RemoveAt(PointObjs.Count - 1);
             PointObjs.RemoveAt(PointObjs.Count - 1);
         }
     }
@@ -267,7 +272,7 @@ public class BezierCurveObject : MonoBehaviour
     public void DeleteRearACPoint()
     {
         if (_transform == null) _transform = transform;
-        if (_transform.childCount <= 2)
+        if (PointObjs.Count <= 4)
         {
             var count = _transform.childCount;
             for (int i = 0; i < count; ++i)
@@ -278,10 +283,13 @@ public class BezierCurveObject : MonoBehaviour
         else
         {
             // Entries are taken from the front of PointObjs, which holds the lowest-numbered
-            // anchor's group.
+            // anchor's group: its handle, then the anchor, then the neighbour's handle toward it.
+            Object.DestroyImmediate(PointObjs[1].gameObject);
+            PointObjs.RemoveAt(1);
             Object.DestroyImmediate(PointObjs[0].gameObject);
             PointObjs.RemoveAt(0);
-            Object.DestroyImmediate(PointObjs[0].gameObject);
+            Object.DestroyImmediate(PointObjs[1].gameObject);
+            PointObjs.RemoveAt(1);
             PointObjs.RemoveAt(0);
         }
     }
@@ -321,8 +329,8 @@ public class BezierCurveObject : MonoBehaviour
             if (SamplePointObjs.Count > 0 && SamplePointObjs[0].Count > 0)
             {
                 samplePoint.Position = SamplePointObjs[0][0].PointObj.position;
-                // Uses the second sample's forward, so the first cell needs at least two samples.
-                samplePoint.Direction = SamplePointObjs[0][1].PointObj.forward;
+                // The first sample looks at the one after it, so its forward is the start direction.
+                samplePoint.Direction = SamplePointObjs[0][0].PointObj.forward;
                 samplePoint.Distance = SamplePointObjs[0][0].Distance;
             }
         }

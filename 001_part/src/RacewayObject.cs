@@ -67,14 +67,15 @@ public class RacewayObject : MonoBehaviour
 		// 【标尺轨道】每间隔SamplePointInterval米，生成一个采样点
 		// 采样点数
 		float num = MileageRuler.BezierCurveObj.Distance / SamplePointInterval;
-		// 舍掉小数部分
-		int mSpNum = (int) num;
+		// 舍掉小数部分，至少保留起点
+		int mSpNum = (int) Mathf.Max(num, 1);
 		// 第一步先根据间隔生成所有采样点
 		MileageRuler.LaneSamplePoints = new SamplePointObject[mSpNum + 1];
 		// Example: a 123 m ruler with a 5 m interval gives num 24.6, so there are 24 regular
 		// points at 0, 5, and so on up to 115, plus one end point at 123. The array then holds 25
-		// points and the last segment is 8 m long. Every lane gets this same count, so index i
-		// names matching points on all lanes.
+		// points and the last segment is 8 m long. A ruler shorter than one interval keeps its
+		// start point, so it holds 2. Every lane gets this same count, so index i names matching
+		// points on all lanes.
 		Transform mSpRoot = Utility.Instance.CreateGameObject(MileageRuler.transform, "LaneSamplePoints").transform;
 		for (int i = 0; i < mSpNum; i++)
 		{
@@ -97,8 +98,7 @@ public class RacewayObject : MonoBehaviour
 		Transform lastSPointTf = Utility.Instance.CreateGameObject(mSpRoot, "LanePoint " + lastIndex).transform;
 		lastSPointTf.position = lastPoint.Position;
 		// The end point reuses the rotation of the point before it instead of the curve direction
-		// at the end. This needs at least one regular point: with a ruler shorter than one
-		// interval, mSpNum is 0 and lastIndex - 1 is -1.
+		// at the end.
 		lastSPointTf.rotation = MileageRuler.LaneSamplePoints[lastIndex - 1].PointObj.rotation;
 		MileageRuler.LaneSamplePoints[lastIndex] = lastSPointTf.gameObject.AddComponent<SamplePointObject>();
 		MileageRuler.LaneSamplePoints[lastIndex].PointObj = lastSPointTf;
@@ -159,7 +159,9 @@ public class RacewayObject : MonoBehaviour
 			SamplePoint lastPoint2 = Lanes[i].BezierCurveObj.GetBezierPoint(Lanes[i].BezierCurveObj.Distance);
 			Transform lastSPointTf2 = Utility.Instance.CreateGameObject(spRoot.transform, "LanePoint " + lastIndex2).transform;
 			lastSPointTf2.position = lastPoint2.Position;
-			lastSPointTf2.rotation = Lanes[i].LaneSamplePoints[lastIndex2 - 1].PointObj.rotation;
+			// A lane point left null by the scan gives way to the lane's direction at its end.
+			lastSPointTf2.rotation = Lanes[i].LaneSamplePoints[lastIndex2 - 1] != null ?
+				Lanes[i].LaneSamplePoints[lastIndex2 - 1].PointObj.rotation : Quaternion.LookRotation(lastPoint2.Direction);
 			Lanes[i].LaneSamplePoints[lastIndex2] = lastSPointTf2.gameObject.AddComponent<SamplePointObject>();
 			Lanes[i].LaneSamplePoints[lastIndex2].PointObj = lastSPointTf2;
 			Lanes[i].LaneSamplePoints[lastIndex2].GizmosColor = Color.magenta;
@@ -508,8 +510,9 @@ public class RacewayObject : MonoBehaviour
 			for (int i = 0; i < MileageRuler.LaneSamplePoints.Length; i++)
 			{
 				for (int j = 0; j < Lanes.Count; j++)
-					Gizmos.DrawLine(MileageRuler.LaneSamplePoints[i].PointObj.position,
-						Lanes[j].LaneSamplePoints[i].PointObj.position);
+					if (Lanes[j].LaneSamplePoints[i] != null)
+						Gizmos.DrawLine(MileageRuler.LaneSamplePoints[i].PointObj.position,
+							Lanes[j].LaneSamplePoints[i].PointObj.position);
 			}
 		}
 	}

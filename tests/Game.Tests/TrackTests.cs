@@ -62,6 +62,58 @@ public class TrackTests
 
         raceway.ToggleGizmos(true);
         Assert.True(curve.ShowGizmos && raceway.MileageRuler.ShowGizmos && raceway.GetMarkPoint("Finish").ShowGizmos);
+
+        // Deleting the last piece of a baked curve leaves no lone anchor, so a new curve can be started.
+        curve.DeleteACPoint();
+        curve.AddACPoint(30);
+        curve.Bake();
+        Assert.Equal(30f, curve.Distance, 3);
+        curve.DeleteRearACPoint();
+        curve.AddRearACPoint(10);
+        curve.Bake();
+        Near(new Vector3(4, 0, -10), curve.GetBezierPoint(0).Position);
+        Assert.Equal(10f, curve.Distance, 3);
+    }
+
+    [Fact]
+    public void AShortRacewayALaneEndingEarlyAndOneSampleCellsBake()
+    {
+        World.New(RuntimePlatform.WindowsEditor);
+        World.Manifest("level/block:");
+        List<string> lines = new List<string> { "asset Block GameObject" };
+        lines.AddRange(World.Raceway("Short", 3, new float[] { 0, 4 }));
+        lines.AddRange(World.Raceway("Ending", 100, new float[] { 0 }));
+        lines.AddRange(World.Raceway("Ending", 90, new float[] { 0, 4 }).FindAll(l => l.Contains("Lane 1")));
+        World.Bundle("level/block", lines.ToArray());
+        World.StartApp();
+        GameObject prefab = null;
+        Root.Instance.AssetMgr.LoadBundleAsync("Level/Block", lor => prefab = lor.Obj as GameObject, null);
+        Assert.True(Engine.RunUntil(() => prefab != null, 30));
+        Transform block = Object.Instantiate(prefab).transform;
+
+        // A raceway shorter than one sample interval still gets a start and an end point.
+        RacewayObject shortRaceway = block.Find("Short").GetComponent<RacewayObject>();
+        shortRaceway.Bake();
+        shortRaceway.Init();
+        Assert.Equal(2, shortRaceway.MileageRuler.LaneSamplePoints.Length);
+        Near(new Vector3(4, 0, 1.5f), shortRaceway.GetPoint(1, 1.5f).Position, 0.5f);
+
+        // Lane 1 ends 10 m before the ruler: its last ruler points find no lane sample.
+        RacewayObject ending = block.Find("Ending").GetComponent<RacewayObject>();
+        ending.Bake();
+        ending.Init();
+        Assert.Null(ending.Lanes[1].LaneSamplePoints[19]);
+        Near(new Vector3(4, 0, 90), ending.Lanes[1].LaneSamplePoints[20].PointObj.position);
+        Near(new Vector3(4, 0, 50), ending.GetPoint(1, 50).Position, 0.5f);
+
+        // One segment per cell: every cell but the last keeps a single sample.
+        BezierCurveObject curve = ending.Lanes[0].BezierCurveObj;
+        curve.Segment = 1;
+        curve.AddACPoint(20);
+        curve.Bake();
+        Near(Vector3.zero, curve.GetBezierPoint(0).Position);
+        Near(Vector3.forward, curve.GetBezierPoint(0).Direction);
+        Near(new Vector3(0, 0, 110), curve.GetBezierPoint(110).Position);
     }
 
     /// <summary>Writes scene bundle "level/area/<scene>": blocks 100 m long with four lanes.</summary>
