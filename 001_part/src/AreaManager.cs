@@ -79,11 +79,11 @@ public class AreaManager
     {
         Reset();
         AreaRoot = root;
-        _sceneBlockCfg = sceneBlockCfg;
+        // A copy, so the trimming below and the next Reset leave the caller's list as it is.
+        _sceneBlockCfg = new List<string>(sceneBlockCfg);
         _sceneBlockCfgRowCount = _sceneBlockCfg.Count;
-        // Only trailing empty rows are dropped, and they are removed from the caller's list
-        // itself. Empty rows in the middle stay and make AddBlock pick a random unused block from
-        // the current area.
+        // Only trailing empty rows are dropped. Empty rows in the middle stay and make AddBlock
+        // pick a random unused block from the current area.
         for (int i = _sceneBlockCfg.Count - 1; i >= 0; i--)
         {
             if (string.IsNullOrEmpty(_sceneBlockCfg[i]))
@@ -269,13 +269,15 @@ public class AreaManager
                 // 5 and _curSceneBlockIndex 2, index is 6, the first row after rows 0 to 5 that
                 // PreLoadScenes covered.
                 int index = PreLoadSceneBlockCount + _curSceneBlockIndex - initAddBlockIndex;
-                string removeRacewayObj = racewayObj.ParentBlock.transform.parent.name;
-                string preserveSceneName = racewayObj.NextRacewayObject != null ? racewayObj.NextRacewayObject.ParentBlock.transform.parent.name : "";
+                // Blocks in use hang under AreaRoot, so their scenes are named by ParentSceneSetting.
+                string removeRacewayObj = racewayObj.ParentBlock.ParentSceneSetting.name;
+                string preserveSceneName = racewayObj.NextRacewayObject != null ? racewayObj.NextRacewayObject.ParentBlock.ParentSceneSetting.name : "";
+                string addedSceneName = UsingBlocks[UsingBlocks.Count - 1].ParentSceneSetting.name;
 
                 // A loaded scene is kept when a row from _curSceneBlockIndex - 1 up to index
                 // (exclusive) names it; when min > 0, the rest of that window wraps to the start
-                // of the list. A scene is also kept when it holds the block just left or the next
-                // block.
+                // of the list. A scene is also kept when it holds the block just left, the next
+                // block or the block just added, which an empty row may take from any scene.
                 List<string> removeSceneList = new List<string>();
                 for (int i = 0; i < _loadedScenes.Count; i++)
                 {
@@ -319,7 +321,7 @@ public class AreaManager
                             }
                         }
                     }
-                    if (flag == false && scene != removeRacewayObj && scene != preserveSceneName)
+                    if (flag == false && scene != removeRacewayObj && scene != preserveSceneName && scene != addedSceneName)
                         removeSceneList.Add(scene);
                 }
 
@@ -648,14 +650,18 @@ public class AreaManager
 	/// </summary>
 	private void AddPassPoint(BlockObject bo)
 	{
-		// Once past the end of the list, the last entry's gap repeats. An empty list throws.
+		// Once past the end of the list, the last entry's gap repeats. An empty list throws. A
+		// target at the block's very end, where GetPoint finds no lane point, is left to the start
+		// of the next block, the same spot.
 		int index = _curPassIndex < _passPointInfoList.Count ? _curPassIndex : _passPointInfoList.Count - 1;
-		if (bo.RacewayObj.TotalMileage + _currentMileage>= _passPointInfoList[index].Mileage)
+		if (bo.RacewayObj.TotalMileage + _currentMileage > _passPointInfoList[index].Mileage)
 		{
 			float mileage = _passPointInfoList[index].Mileage - _currentMileage;
-			// At most one marker is placed per block. If the target was already passed (mileage <=
-			// 0), no marker is placed, yet the counter still restarts from the block's end.
-			if (mileage > 0 && mileage <= bo.RacewayObj.TotalMileage)
+			// At most one marker is placed per block. A target already passed in the block before
+			// (mileage < 0) gets its marker at this block's start, and the next gap counts from there.
+			if (mileage < 0)
+				mileage = 0;
+			if (mileage >= 0 && mileage <= bo.RacewayObj.TotalMileage)
 			{
 				// The gap comes from entry _curPassIndex, but the marker type comes from the next
 				// entry, wrapping to 0.

@@ -133,6 +133,12 @@ public class TrackTests
     /// <summary>Starts the game and AreaManager.Init as the game's scripts do; true once it calls back.</summary>
     static bool InitAreas(params string[] rows)
     {
+        return InitAreas(new float[] { 50, 120, 100 }, rows);
+    }
+
+    /// <summary>As above, with the pass-point gaps of a Null, a CheckPoint and a TerminalPoint entry.</summary>
+    static bool InitAreas(float[] gaps, params string[] rows)
+    {
         Scene("A01_Road", "# A", "Block_01", "Block_02", "Block_03");
         foreach (string fx in new[] { "Null", "Check", "Terminal" })
             World.Bundle("effect/fx_passpoint_" + fx.ToLower(), "asset FX_PassPoint_" + fx + " GameObject", ". 0,0,0 ParticleSystem");
@@ -142,9 +148,9 @@ public class TrackTests
         // block is baked here as it enters.
         AreaManager.Instance.BlockChangedHander = bo => { if (!bo.RacewayObj.HasBaked) bo.RacewayObj.Bake(); };
         List<PassPointInfo> passes = new List<PassPointInfo> {
-            new PassPointInfo { Mileage = 50 },
-            new PassPointInfo { Type = PassPointInfo.PointType.CheckPoint, Mileage = 120 },
-            new PassPointInfo { Type = PassPointInfo.PointType.TerminalPoint, Mileage = 100 } };
+            new PassPointInfo { Mileage = gaps[0] },
+            new PassPointInfo { Type = PassPointInfo.PointType.CheckPoint, Mileage = gaps[1] },
+            new PassPointInfo { Type = PassPointInfo.PointType.TerminalPoint, Mileage = gaps[2] } };
         bool done = false;
         AreaManager.Instance.Init(new GameObject("AreaRoot").transform, new List<string>(rows), passes, () => done = true);
         return Engine.RunUntil(() => done, 60);
@@ -258,5 +264,53 @@ public class TrackTests
         World.Frames(60);
         Assert.False(done);
         Assert.Contains(World.Logs, l => l.Contains("/asset/level/area/z01_gone] failed"));
+    }
+
+    [Fact]
+    public void AGateDueInsideOrAtTheEndOfAFilledBlockOpensTheNextAndASecondInitKeepsTheRows()
+    {
+        World.New();
+        World.Manifest();
+        AreaManager areas = AreaManager.Instance;
+        Assert.True(InitAreas(new float[] { 50, 30, 200 }, "A01_Road/Block_01", "A01_Road/Block_02", "A01_Road/Block_03"));
+        // The 30 m gap ends in block 0, which already holds a gate: its gate opens the next block.
+        areas.StartPass(areas.UsingBlocks[0].RacewayObj, 0);
+        Assert.Equal(new[] { "FX_PassPoint_Check -4,50", "FX_PassPoint_Check 4,50" }, Gates(areas.UsingBlocks[0]));
+        Assert.Equal(new[] { "FX_PassPoint_Terminal -4,100", "FX_PassPoint_Terminal 4,100" }, Gates(areas.UsingBlocks[1]));
+        // The 200 m gap ends where block 2 ends: the gate opens the block added after it.
+        Assert.Null(areas.UsingBlocks[2].transform.Find("PassPoint"));
+        areas.OnOutOfRaceway(AreaManager.PlayerCarGUID, areas.UsingBlocks[0].RacewayObj);
+        areas.OnOutOfRaceway(AreaManager.PlayerCarGUID, areas.UsingBlocks[1].RacewayObj);
+        Assert.Equal(new[] { "FX_PassPoint_Null -4,300", "FX_PassPoint_Null 4,300" }, Gates(areas.UsingBlocks[2]));
+
+        // The track is started twice with the same rows.
+        List<string> rows = new List<string> { "A01_Road/Block_02", "A01_Road/Block_03", "A01_Road/Block_01" };
+        for (int i = 0; i < 2; i++)
+        {
+            bool done = false;
+            areas.Init(new GameObject("AreaRoot").transform, rows, null, () => done = true);
+            Assert.True(Engine.RunUntil(() => done, 60));
+        }
+        Assert.Equal(3, rows.Count);
+        Assert.Equal(new[] { "Block_02", "Block_03", "Block_01" }, areas.UsingBlocks.ConvertAll(b => b.name));
+    }
+
+    [Fact]
+    public void TheScenesOfTheBlocksInUseStayLoadedWhenEmptyRowsPickTheBlocks()
+    {
+        World.New();
+        World.Manifest();
+        Scene("C01_Side", "# S", "Block_01", "Block_02");
+        Scene("C01_Road", "# R", "Block_01");
+        AreaManager areas = AreaManager.Instance;
+        // An empty row takes the area's one block not in use, so the three blocks come round in turn.
+        Assert.True(InitAreas("C01_Side/Block_01", "C01_Side/Block_02", "C01_Road/Block_01", "", "", "", "", "", "", "", "", "",
+            "C01_Road/Block_01"));
+        for (int i = 0; i < 5; i++)
+        {
+            areas.OnOutOfRaceway(AreaManager.PlayerCarGUID, areas.UsingBlocks[i == 0 ? 0 : 1].RacewayObj);
+            World.Frames(3);
+            Assert.True(areas.UsingBlocks.TrueForAll(b => b.ParentSceneSetting != null), "a scene in use was unloaded after exit " + (i + 1));
+        }
     }
 }
