@@ -188,13 +188,20 @@ public class GameplayTests
     }
 
     /// <summary>The player in lane 1 and a traffic car as given; frames run until the rule for their hit is in.</summary>
-    static GameCar Hit(out GameCar npc, int lane, float distance, bool reverse = false, bool invincible = false, KeyCode key = KeyCode.None)
+    static GameCar Hit(out GameCar npc, int lane, float distance, bool reverse = false, bool invincible = false, KeyCode key = KeyCode.None, bool nos = false)
     {
         RaceFixture.Track();
         RuleManager.Instance.Init();
         GameCar player = RaceFixture.Player();
         player.ToggleBuffInvincible(invincible);
+        if (nos) player.CurNOS.FillNOSTime = 0.1f;
         npc = RaceFixture.Car(GameCar.ControllerType.NPC1, lane, distance, reverse);
+        if (nos)
+        {
+            World.Frames(5);
+            Key(KeyCode.W, 0);
+            Assert.True(player.CurNOS.IsPlaying);
+        }
         if (key != KeyCode.None) Key(key, 0);
         Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
         return player;
@@ -215,15 +222,7 @@ public class GameplayTests
         Assert.NotEqual(1, npc.Info.Status.LaneIndex);
 
         // Under NOS the car pushed aside keeps its lowered handling for the punish time as well.
-        RaceFixture.Track();
-        RuleManager.Instance.Init();
-        player = RaceFixture.Player();
-        player.CurNOS.FillNOSTime = 0.1f;
-        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, 1, 30);
-        World.Frames(5);
-        Key(KeyCode.W, 0);
-        Assert.True(player.CurNOS.IsPlaying);
-        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        player = Hit(out npc, 1, 30, nos: true);
         World.Frames(5);
         Assert.Equal(-0.5f, npc.Info.Status.AttrBuff.HandlingAddtion);
         Assert.True(Engine.RunUntil(() => Rules() == 0, 60));
@@ -277,16 +276,7 @@ public class GameplayTests
         Assert.Equal(3, player.CStatus.Life);
         Assert.Equal(0f, player.Info.Status.CurLimitTime);
 
-        RaceFixture.Track();
-        RuleManager.Instance.Init();
-        player = RaceFixture.Player();
-        player.CurNOS.FillNOSTime = 0.1f;
-        npc = RaceFixture.Car(GameCar.ControllerType.NPC1, 2, 3);
-        World.Frames(5);
-        Key(KeyCode.W, 0);
-        Assert.True(player.CurNOS.IsPlaying);
-        Key(KeyCode.D, 0);
-        Assert.True(Engine.RunUntil(() => Rules() == 1, 60), "no hit");
+        player = Hit(out npc, 2, 3, key: KeyCode.D, nos: true);
         Assert.Equal("CarOverRollState", npc.StateMgr.CurStateId);
         Assert.NotNull(npc.CarObj.CarRootObj.GetComponent<Rigidbody>());
         Assert.Equal(3, player.CStatus.Life);
