@@ -661,7 +661,7 @@ public class AreaManager
 			// (mileage < 0) gets its marker at this block's start, and the next gap counts from there.
 			if (mileage < 0)
 				mileage = 0;
-			if (mileage >= 0 && mileage <= bo.RacewayObj.TotalMileage)
+			if (mileage <= bo.RacewayObj.TotalMileage)
 			{
 				// The gap comes from entry _curPassIndex, but the marker type comes from the next
 				// entry, wrapping to 0.
